@@ -1,0 +1,4 @@
+namespace Solvelin.Ace.UI
+{
+	public delegate void AceApplicationEventHandler(object sender, AceApplicationEventArgs e);
+}
