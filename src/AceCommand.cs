@@ -41,7 +41,7 @@ namespace Solvelin.Ace.UI
             m_IxnelixZone = aceZone;
             m_TileDirection = direction;
 
-            IApplication app = Solvelin.Ace.IxnelixGui.Application;
+            IApplication app = Solvelin.Ace.UI.IxnelixGui.Application;
             m_OriginalBounds = new Rectangle[m_IxnelixZone.WindowViewCollection.Count];
             int i = 0;
             foreach (IxnelixNotebookView item in m_IxnelixZone.WindowViewCollection)
@@ -53,7 +53,7 @@ namespace Solvelin.Ace.UI
 
         public override void Execute()
         {
-            Solvelin.Ace.IApplication app = Solvelin.Ace.IxnelixGui.Application;
+            Solvelin.Ace.UI.IApplication app = Solvelin.Ace.UI.IxnelixGui.Application;
             app.Dirty = true;
 
             m_IxnelixZone.Tile(m_TileDirection, false);
@@ -61,7 +61,7 @@ namespace Solvelin.Ace.UI
 
         public override void UnExecute()
         {
-            Solvelin.Ace.IApplication app = Solvelin.Ace.IxnelixGui.Application;
+            Solvelin.Ace.UI.IApplication app = Solvelin.Ace.UI.IxnelixGui.Application;
             app.Dirty = true;
 
             for (int i = 0; i < m_OriginalBounds.Length; i++)
@@ -119,7 +119,7 @@ namespace Solvelin.Ace.UI
             m_OriginalZone = originalZone;
             m_NewZone = newZone;
 
-            m_Application = Solvelin.Ace.IxnelixGui.Application;
+            m_Application = Solvelin.Ace.UI.IxnelixGui.Application;
 
 			if (originalZone == null && newZone == null)
 				throw new Lanralin.AceException("Cannot have both zones equal to null");
@@ -407,7 +407,7 @@ namespace Solvelin.Ace.UI
         public MoveWindowCommand(IxnelixNotebookView aceWindowView, Rectangle originalBounds, Rectangle newBounds)
             : base(Locale.GetString("הזז חלון"))
         {
-            Solvelin.Ace.IApplication app = Solvelin.Ace.IxnelixGui.Application;
+            Solvelin.Ace.UI.IApplication app = Solvelin.Ace.UI.IxnelixGui.Application;
             app.Dirty = true;
 
             m_IxnelixNotebookView = aceWindowView;

@@ -29,6 +29,11 @@ namespace Solvelin.Ace.UI
         {
         }
 
+        public IxnelixControlAttribute(string name, string description)
+            : this(name, description, null, IxnelixControlUsage.Default, null, false)
+        {
+        }
+
         public IxnelixControlAttribute(string name, string description, string imageLocationString, IxnelixControlUsage aceControlUsage)
             : this(name, description, imageLocationString, aceControlUsage, null, false)
         {

@@ -10,7 +10,7 @@ using VisualHint.SmartPropertyGrid;
 
 namespace Solvelin.Ace.UI
 {
-	public class AceSPG : PropertyGrid
+	public class AceSPG : VisualHint.SmartPropertyGrid.PropertyGrid
 	{
 		private const int FirstCommandId = 1000;
 		private Dictionary<PropertyInfo, PropertyEnumerator> m_PropEnumsCache = new Dictionary<PropertyInfo, PropertyEnumerator>();

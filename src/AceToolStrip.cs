@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Lanralin;
 using Solvelin.Ace;
-using Solvelin.Ace.Graphics.Surfaces;
 
 namespace Solvelin.Ace.UI
 {

@@ -265,7 +265,6 @@ namespace Solvelin.Ace.UI
 	public delegate void DragSourceHelperEventHandler (object sender, DragSourceHelperEventArgs e);
 	
 	public delegate void TitleBarCaptionEventHandler (object sender, TitleBarCaptionEventArgs e);
-	public delegate void ZoneEventHandler (object sender, ZoneEventArgs e);
 
 	#endregion
 

@@ -286,7 +286,7 @@ namespace Solvelin.Ace.UI
 
 			if (sp != null)
 			{
-				if (sp.Status == PanelStatus.Empty)
+				if (sp.Status == IxnelixSplitterPanel.PanelStatus.Empty)
 				{
 					return sp;
 				}
@@ -309,7 +309,7 @@ namespace Solvelin.Ace.UI
 			while (pe.MoveNext())
 			{
 				IxnelixSplitterPanel p = pe.Current as IxnelixSplitterPanel;
-				if (p.Status == PanelStatus.Empty)
+				if (p.Status == IxnelixSplitterPanel.PanelStatus.Empty)
 				{
 					if (!usedIds.Contains(p.Id))
 					{
@@ -1283,7 +1283,7 @@ namespace Solvelin.Ace.UI
 					IxnelixSplitterPanel destPanel = this.IxnelixSplitterPanel;
 
 					IxnelixGui.Application.Dirty = true;
-					IAceCommand cmd = new MoveIxnelixControlCommand(w.IxnelixControl, srcPanel, destPanel, index);
+					ICommand cmd = new MoveIxnelixControlCommand(w.IxnelixControl, srcPanel, destPanel, index);
 					IxnelixGui.Application.AceCommandManager.AddToUndoList(cmd, true);
 				}
 				else

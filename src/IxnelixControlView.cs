@@ -29,6 +29,7 @@ namespace Solvelin.Ace.UI
         public event EventHandler CaptionChanged;
         private MouseEventsDispatcher m_Dispatcher;
         private int m_AddedToPageCount;
+        private bool m_IsLoading;
 
         public IxnelixControlView()
         {
@@ -147,7 +148,7 @@ namespace Solvelin.Ace.UI
 
 
         [GlobalizedDisplayName("כותרת")]
-        [GlobalizedCategory(GlobalizedCategoryAttribute.Category.Properties)]
+        [GlobalizedCategory("Properties")]
         [DefaultValue(null)]
         [Saveable]
         public string Caption
@@ -365,7 +366,7 @@ namespace Solvelin.Ace.UI
 
         [DefaultValue(false)]
         [GlobalizedDisplayName("הראה לוח כלים")]
-        [GlobalizedCategory(GlobalizedCategoryAttribute.Category.Properties)]
+        [GlobalizedCategory("Properties")]
         [Saveable]
         public bool ToolsVisible
         {

@@ -210,7 +210,7 @@ namespace Solvelin.Ace.UI
             m_Timer.Tick += new EventHandler(Timer_Tick);
             m_Timer.Interval = 20;
 
-            if (IxnelixGui.MaximizeMode == MaximizeModeOptions.RegularWindow)
+            if (IxnelixGui.MaximizeMode == MaximizeType.InsideParent)
             {
                 if (IxnelixGui.MaximizedControl != null)
                 {

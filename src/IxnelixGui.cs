@@ -100,7 +100,7 @@ namespace Solvelin.Ace.UI
 
         public static bool IsMaximized(IIxnelixControl control)
         {
-            if (MaximizeMode != MaximizeType.Default)
+            if (MaximizeMode != MaximizeType.InsideParent)
             {
                 return (control == m_MaximizedControl);
             }
@@ -222,7 +222,7 @@ namespace Solvelin.Ace.UI
                 return;
             }
 
-            if (maxType == MaximizeType.Default)
+            if (maxType == MaximizeType.InsideParent)
             {
                 MaximizeIxnelixControlInParent();
                 return;
@@ -387,7 +387,7 @@ namespace Solvelin.Ace.UI
         public static void RestoreMaximizedIxnelixControl()
         {
             // we make them be the same thing in default mode, just to make sure
-            if ((MaximizeMode == MaximizeType.Default) && (m_PlaceHolderControl == null))
+            if ((MaximizeMode == MaximizeType.InsideParent) && (m_PlaceHolderControl == null))
             {
                 RestoreMaximizedIxnelixControlInParent();
                 return;

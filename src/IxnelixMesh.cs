@@ -248,7 +248,7 @@ namespace Solvelin.Ace.UI
 			foreach (Control ctrl in Controls)
 			{
 				pn = ctrl as DrawnPanel;
-				if (pn != null && pn.Status == DrawnPanel.PanelStatus.Displayed)
+				if (pn != null && pn.Status == DrawnPanelStatus.Open)
 				{
 					pn.BringToFront();
 					break;
@@ -418,7 +418,7 @@ namespace Solvelin.Ace.UI
 			foreach (Control ctrl in Controls)
 			{
 				DrawnPanel pn = ctrl as DrawnPanel;
-				if (pn != null && pn.Status == DrawnPanel.PanelStatus.Displayed)
+				if (pn != null && pn.Status == DrawnPanelStatus.Open)
 				{
 					Rectangle r = new Rectangle(pn.Location, pn.Size);
 					Rectangle rectScreen = pn.RectangleToScreen(r);
@@ -814,7 +814,7 @@ namespace Solvelin.Ace.UI
 			{
 				return false;
 			}
-			if (IxnelixGui.MaximizeMode != IxnelixGui.MaximizeDefinition.FrameWindow)
+			if (IxnelixGui.MaximizeMode != MaximizeType.InsideParent)
 			{
 				return false;
 			}

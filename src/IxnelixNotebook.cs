@@ -242,7 +242,7 @@ namespace Solvelin.Ace.UI
                 m_LastKnownBounds = Bounds;
             }
 
-            if (IxnelixGui.MaximizedControl == null || IxnelixGui.MaximizeMode != IxnelixMaximizeMode.Screen)
+            if (IxnelixGui.MaximizedControl == null || IxnelixGui.MaximizeMode != MaximizeType.InsideParent)
             {
                 return;
             }

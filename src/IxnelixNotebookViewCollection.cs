@@ -55,7 +55,7 @@ namespace Solvelin.Ace.UI
             foreach (IxnelixNotebookView v in this)
             {
                 if (v.IxnelixNotebook != null &&
-                    v.IxnelixNotebook.DetailsType == Solvelin.Ace.DetailsType.Normal)
+                    v.IxnelixNotebook.DetailsType == DetailsWindowType.None)
                     wvc.Add(v);
             }
             return wvc.GetXmlElement(doc, saveableOption);

@@ -222,7 +222,7 @@ namespace Solvelin.Ace.UI
             Point mouseLoc = Control.MousePosition;
             foreach (DrawnPanel d in DrawnPanelCollection)
             {
-                if (d.Status == DrawnPanelStatus.OnScreen)
+                if (d.Status == DrawnPanelStatus.Open)
                 {
                     if (d.Bounds.Contains(d.PointToClient(mouseLoc)))
                         return;
@@ -651,7 +651,7 @@ namespace Solvelin.Ace.UI
         {
             foreach (DrawnPanel o in DrawnPanelCollection)
                 if (o.AutoHide)
-                    if (o.Status == DrawnPanelStatus.OnScreen)
+                    if (o.Status == DrawnPanelStatus.Open)
                         o.Hide();
         }
 
@@ -665,7 +665,7 @@ namespace Solvelin.Ace.UI
             DrawnPanel d = AceControlsManager.GetDrawnPanel(coll, aceControlDescription, ref mc);
             if (d != null)
             {
-                if (d.Status != DrawnPanelStatus.OnScreen)
+                if (d.Status != DrawnPanelStatus.Open)
                 {
                     coll.SelectedIndex = -1; // avoid two drawns to be opened together
                     d.Show(false);
@@ -778,7 +778,7 @@ namespace Solvelin.Ace.UI
             {
                 IxnelixArticle ace = dp.AceArticle;
                 if (ace != null)
-                    if (dp.Status == DrawnPanelStatus.OnScreen)
+                    if (dp.Status == DrawnPanelStatus.Open)
                         ace.SetActiveStatus(status);
             }
             if (m_NeedRebuildStrip)
@@ -1000,9 +1000,9 @@ namespace Solvelin.Ace.UI
 
             AceControlsManager.Instance.ShowNeededTools(aceObject, this);
 
-            Solvelin.Ace.IxnelixControlDescription[] acds =
+            Solvelin.Ace.UI.IxnelixControlDescription[] acds =
                 NeededToolAttribute.GetNeededTools(aceObject);
-            Solvelin.Ace.IxnelixControlDescription[] acds2 =
+            Solvelin.Ace.UI.IxnelixControlDescription[] acds2 =
                 NeededToolAttribute.GetNeededTools(this);
             if (acds == null || acds.Length == 0)
             {
@@ -1023,7 +1023,7 @@ namespace Solvelin.Ace.UI
                     bool done = false;
                     if (acds != null)
                     {
-                        foreach (Solvelin.Ace.IxnelixControlDescription acd in acds)
+                        foreach (Solvelin.Ace.UI.IxnelixControlDescription acd in acds)
                         {
                             if (dpts.ToString().Equals(acd.ToString()))
                             {
@@ -1032,7 +1032,7 @@ namespace Solvelin.Ace.UI
                             }
                         }
                     }
-                    foreach (Solvelin.Ace.IxnelixControlDescription acd in acds2)
+                    foreach (Solvelin.Ace.UI.IxnelixControlDescription acd in acds2)
                     {
                         if (dpts.ToString().Equals(acd.ToString()))
                         {

@@ -1,3 +1,4 @@
+using System;
 using Solvelin.Ace;
 using Solvelin.Ace.Util;
 using Lanralin;

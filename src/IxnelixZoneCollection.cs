@@ -144,7 +144,7 @@ namespace Solvelin.Ace.UI
 				foreach (IxnelixNotebookView curView in this.m_SelectedZone.WindowViewCollection)
 				{
 					IxnelixNotebook nb = curView.IxnelixNotebook;
-					if (nb != null && nb.DetailsType != DetailsType.NoDetails && !IxnelixNotebook.IsInZone(nb, zone))
+					if (nb != null && nb.DetailsType != DetailsWindowType.None && !IxnelixNotebook.IsInZone(nb, zone))
 						items.Add(curView);
 				}
 				foreach (IxnelixNotebookView item in items)

@@ -424,6 +424,11 @@ namespace Solvelin.Ace.UI
 
     #region ILTControl Members
 
+    public RectangleF TextBounds
+    {
+      get { return ClientRectangle; }
+    }
+
     public void OnLTControlUpdate(ILTControl c, bool fullUpdate)
     {
       LTControl.OnLTControlUpdate(c, this, fullUpdate);

@@ -57,7 +57,7 @@ namespace Solvelin.Ace.UI {
 			AllowDrop = false;
 			var sbw = IxnelixGui.Application.Options.SplitterBarWidth;
 			BarWidth = 5;
-			if (sbw == Solvelin.Ace.SplitterBarWidth.Thin)
+			if (sbw == Solvelin.Ace.UI.SplitterBarWidth.Thin)
 				BarWidth = 3;
 			m_SplitLine = new SplitLine();
 			m_SplitLine.Visible = false;
@@ -72,7 +72,7 @@ namespace Solvelin.Ace.UI {
 		void MultiSplitter_ControlRemoved(object sender, ControlEventArgs e) {
 			if (IxnelixPanelCollection != null && IxnelixPanelCollection.Count == 1) {
 				var c = IxnelixPanelCollection[0];
-				if (c.Status == IxnelixSplitterPanel.SplitterPanelStatus.Empty) {
+				if (c.Status == IxnelixSplitterPanel.PanelStatus.Empty) {
 					 c.HideNewControlsPanel();
 
 				}
@@ -99,12 +99,12 @@ namespace Solvelin.Ace.UI {
 		
 		public IEnumerator<IxnelixSplitterPanel> GetEmptyPanelsEnumerator() {
 			var p = this;
-			if (p.Status == IxnelixSplitterPanel.SplitterPanelStatus.Empty) {
+			if (p.Status == IxnelixSplitterPanel.PanelStatus.Empty) {
 				yield return p;
 			}
 			foreach (var w in this.Children) {
 				var panel = w as IxnelixSplitterPanel;
-				if (panel.Status == IxnelixSplitterPanel.SplitterPanelStatus.Empty) {
+				if (panel.Status == IxnelixSplitterPanel.PanelStatus.Empty) {
 					yield return panel;
 				}
 			}
@@ -114,7 +114,7 @@ namespace Solvelin.Ace.UI {
 			if (e.EventType == AceApplicationEventType.LayoutLoaded) {
 				int b = 5;
 				var sbw = IxnelixGui.Application.Options.SplitterBarWidth;
-				if (sbw == Solvelin.Ace.SplitterBarWidth.Thin) {
+				if (sbw == Solvelin.Ace.UI.SplitterBarWidth.Thin) {
 					b = 3;
 				}
 				int delta = b - BarWidth;
@@ -134,9 +134,9 @@ namespace Solvelin.Ace.UI {
 
 
 
-		public void SetBarWidth(Solvelin.Ace.SplitterBarWidth sbw) {
+		public void SetBarWidth(Solvelin.Ace.UI.SplitterBarWidth sbw) {
 			int a = 5;
-			if (sbw == Solvelin.Ace.SplitterBarWidth.Thin) {
+			if (sbw == Solvelin.Ace.UI.SplitterBarWidth.Thin) {
 				a = 3;
 			}
 			int delta = a - BarWidth;
@@ -494,7 +494,7 @@ namespace Solvelin.Ace.UI {
 
 			if (pullMode) {
 				bool pullToMaximum = e.Button == MouseButtons.Right ||
-									Control.ModifierKeys == Keys.Shift;
+									System.Windows.Forms.Control.ModifierKeys == Keys.Shift;
 				Point p = CheckLimits(this.Bounds, e.Location);
 				Point to = RoundToGrid(modeHorz, p, dragFrom);
 				if (modeHorz && (dragFrom.Y < barw
@@ -582,7 +582,7 @@ namespace Solvelin.Ace.UI {
 		}
 
 		void RepeatMouseMove(object sender, EventArgs ev) {
-			if (oldModifiers != Control.ModifierKeys) {
+			if (oldModifiers != System.Windows.Forms.Control.ModifierKeys) {
 				MultiSplitter_MouseMove(sender, prevMouseEventArgs);
 			}
 		}
@@ -590,7 +590,7 @@ namespace Solvelin.Ace.UI {
 		void CalcPoints(MouseEventArgs e) {
 			int x1, x2;
 			bool pullToMaximum = e.Button == MouseButtons.Right ||
-									Control.ModifierKeys == Keys.Shift;
+									System.Windows.Forms.Control.ModifierKeys == Keys.Shift;
 			if (pullToMaximum) {
 				if (modeHorz) {
 					x1 = this.ClientRectangle.Left;
@@ -620,7 +620,7 @@ namespace Solvelin.Ace.UI {
 			repeatMouseMove.Start();
 			repeatMouseMove.Tick -= RepeatMouseMove;
 			repeatMouseMove.Tick += RepeatMouseMove;
-			oldModifiers = Control.ModifierKeys;
+			oldModifiers = System.Windows.Forms.Control.ModifierKeys;
 
 			if (splitMode || removeMode) {
 				foreach (Control w in this.Children) {

@@ -257,7 +257,7 @@ namespace Solvelin.Ace.UI
             IxnelixSplitterPanel panel = IxnelixSplitterPanel.GetIxnelixSplitterPanel(this);
             if (panel == null)
                 return;
-            if (panel.Status != IxnelixSplitterPanelStatus.JustControl)
+            if (panel.Status != IxnelixSplitterPanel.PanelStatus.ContainsControl)
                 return;
             panel.ShowMenu(this, PointToClient(Cursor.Position));
         }
@@ -278,7 +278,7 @@ namespace Solvelin.Ace.UI
         {
             if (disposing)
             {
-                Solvelin.Ace.IxnelixGui.Application.AceApplicationEvent -= new AceApplicationEventHandler(Application_AceApplicationEvent);
+                Solvelin.Ace.UI.IxnelixGui.Application.AceApplicationEvent -= new AceApplicationEventHandler(Application_AceApplicationEvent);
                 foreach (object control in this.Controls)
                 {
                     NewControlTool tool = control as NewControlTool;

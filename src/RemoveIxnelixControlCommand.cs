@@ -44,7 +44,7 @@ namespace Solvelin.Ace.UI
         public override void UnExecute()
         {
 
-            IIxnelixControl sourceControl = this.m_Source.Control;
+            IIxnelixControl sourceControl = this.m_Source.Control as IIxnelixControl;
             IxnelixControlView controlView = IxnelixControlView.GetIxnelixControlView(this.m_Control);
             if (controlView == null) return;
 

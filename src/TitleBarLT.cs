@@ -140,16 +140,16 @@ namespace Solvelin.Ace.UI
 			string linkTarget = m_TextRenderer.GetHitText(e.Location, out linkPrefix);
 			if (linkTarget == string.Empty)
 			{
-				if (Cursor != Cursors.Default)
+				if (Cursor != System.Windows.Forms.Cursors.Default)
 				{
-					Cursor = Cursors.Default;
+					Cursor = System.Windows.Forms.Cursors.Default;
 				}
 			}
 			else
 			{
-				if (Cursor != Cursors.Hand)
+				if (Cursor != System.Windows.Forms.Cursors.Hand)
 				{
-					Cursor = Cursors.Hand;
+					Cursor = System.Windows.Forms.Cursors.Hand;
 				}
 			}
 		}

@@ -4,7 +4,6 @@ using System;
 namespace Solvelin.Ace.UI
 {
 
-	public enum Edge { Top, Bottom, Left, Right, None };
 
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -689,7 +689,7 @@ namespace Solvelin.Ace.UI
 			{
 				if (i != m_DrawnPanelCollection.SelectedIndex)
 				{
-					if (m_DrawnPanelCollection[i].Status == DrawnPanelStatusEnum.Normal)
+					if (m_DrawnPanelCollection[i].Status == DrawnPanelStatus.Open)
 					{
 						m_DrawnPanelCollection[i].Hide();
 					}
@@ -951,7 +951,7 @@ namespace Solvelin.Ace.UI
                 if (article == null)
                     continue;
 
-                ControlViewCollection controlViewCollection = article.ControlViewCollection;
+                IxnelixControlViewCollection controlViewCollection = article.ControlViewCollection;
                 if (controlViewCollection == null)
                     continue;
 

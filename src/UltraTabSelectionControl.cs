@@ -388,7 +388,7 @@ namespace Solvelin.Ace.UI
 
 			Size size = Size;
 			Size tabPageSize = TabPageSize;
-			this.TabOrientation = m_IxnelixControl.Orientation;
+			this.TabOrientation = (Infragistics.Win.UltraWinTabs.TabOrientation)m_IxnelixControl.Orientation;
 			int width = Math.Max(size.Height - tabPageSize.Height, size.Width - tabPageSize.Width);
 			m_ContentPanel.SetTabsPanelWidth(width);
 		}
