@@ -36,6 +36,8 @@ namespace Solvelin.Ace.UI
 
 			Renderer = new IxnelixToolStripRenderer();
 			GripStyle = ToolStripGripStyle.Hidden;
+			// Mono lays out an empty strip that has padding in a vertical ToolStripPanel without end.
+			Padding = Padding.Empty;
 
 			Name = Locale.GetString("לא ידוע");
 

@@ -1,0 +1,10 @@
+#!/bin/bash
+# Builds the program, its stand-ins and the tests, then runs the tests under Mono (and Xvfb when there is no display).
+set -e
+cd "$(dirname "$0")/.."
+dotnet build tests/Ixnelix.Tests.csproj -nologo -v q
+RUNNER="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+X=""
+[ -z "$DISPLAY" ] && X="xvfb-run -a"
+export MONO_IOMAP=all
+$X mono "$RUNNER" tests/bin/Debug/Ixnelix.Tests.dll -parallel none -noshadow "$@"
