@@ -961,9 +961,9 @@ namespace Solvelin.Ace.UI
             {
                 SetText(Caption);
                 SetMenuDrawStyles();
+                EnsureTabControlCreated();
                 MakeAppMenu();
                 InternalLoadProperties();
-                EnsureTabControlCreated();
                 EnsureLocationInScreen();
                 SetActiveStatus(true);
             }

@@ -7,4 +7,5 @@ RUNNER="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 X=""
 [ -z "$DISPLAY" ] && X="xvfb-run -a"
 export MONO_IOMAP=all
+export XDG_CONFIG_HOME="${XDG_CONFIG_HOME_FOR_TESTS:-$(mktemp -d)}"
 $X mono "$RUNNER" tests/bin/Debug/Ixnelix.Tests.dll -parallel none -noshadow "$@"

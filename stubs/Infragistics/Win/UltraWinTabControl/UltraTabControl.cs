@@ -212,6 +212,27 @@ namespace Infragistics.Win.UltraWinTabControl
 			SelectedTabChanged?.Invoke(this, new SelectedTabChangedEventArgs(tab, previous));
 		}
 
+		protected override Control.ControlCollection CreateControlsInstance()
+		{
+			return new PageCollection(this);
+		}
+
+		/// <summary>
+		/// Adding a page that is already in the control changes nothing (Mono would hide it).
+		/// </summary>
+		private class PageCollection : TabControl.ControlCollection
+		{
+			public PageCollection(TabControl owner) : base(owner)
+			{
+			}
+
+			public override void Add(Control value)
+			{
+				if (!Contains(value))
+					base.Add(value);
+			}
+		}
+
 		protected override void OnSelectedIndexChanged(EventArgs e)
 		{
 			base.OnSelectedIndexChanged(e);
