@@ -67,6 +67,11 @@ namespace Solvelin.Ace.UI
 			IxnelixGui.Application = app;
 			app.LoadOptions();
 			app.LoadSkin();
+			app.m_Options.SkinFileChanged += delegate
+			{
+				app.LoadSkin();
+				app.OnCurrentSkinChanged(SkinEventType.Colors | SkinEventType.Fonts);
+			};
 			app.OnAceApplicationEvent(AceApplicationEventType.Starting, app, null);
 
 			app.m_AceBar = new IxnelixMainForm();
@@ -769,8 +774,6 @@ namespace Solvelin.Ace.UI
 			if (idx < 0 || idx >= skins.Count)
 				return;
 			m_Options.SkinFileName = Path.GetFileName(skins[idx]);
-			LoadSkin();
-			OnCurrentSkinChanged(SkinEventType.Colors | SkinEventType.Fonts);
 		}
 
 		/// <summary>

@@ -782,7 +782,7 @@ namespace Solvelin.Ace.UI
             // clock menu
             if (m_ClockMenuItem != null)
             {
-                m_ClockMenuItem.Stop();
+                m_ClockMenuItem.Dispose();
             }
             m_ClockMenuItem = new ToolStripClock();
             SetClockStyle();

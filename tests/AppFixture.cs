@@ -66,6 +66,8 @@ namespace Solvelin.Ace.UI.Tests
 		/// <summary>Disposes the program's windows on the UI thread and ends its message loop.</summary>
 		public void Dispose()
 		{
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			Run(() =>
 			{
 				foreach (Form form in new System.Collections.Generic.List<Form>(System.Windows.Forms.Application.OpenForms.Cast<Form>()))
