@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -56,6 +57,62 @@ namespace Solvelin.Ace.UI.Tests
 			return (T)App.AceBar.Invoke(func);
 		}
 
+		/// <summary>
+		/// Runs action on the UI thread and answers each modal window it opens, in turn, with the
+		/// next answer: the text of the button to click, or "value=>button" to type value in the
+		/// window's first text box first. Returns the answers left unused.
+		/// </summary>
+		public int RunAnswering(Action action, params string[] answers)
+		{
+			return Run(() =>
+			{
+				Queue<string> queue = new Queue<string>(answers);
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+					{
+						if (!form.Modal || queue.Count == 0 || !form.Visible)
+							continue;
+						string[] parts = queue.Peek().Split(new[] { "=>" }, StringSplitOptions.None);
+						Button button = Find<Button>(form, b => b.Text == parts[parts.Length - 1]);
+						if (button == null)
+							continue;
+						queue.Dequeue();
+						if (parts.Length > 1)
+							Find<TextBox>(form, t => true).Text = parts[0];
+						button.PerformClick();
+					}
+				};
+				timer.Start();
+				try
+				{
+					action();
+				}
+				finally
+				{
+					timer.Dispose();
+				}
+				return queue.Count;
+			});
+		}
+
+		/// <summary>The first control of type T under root that fits.</summary>
+		public static T Find<T>(Control root, Func<T, bool> fits) where T : Control
+		{
+			foreach (Control child in root.Controls)
+			{
+				T found = child as T;
+				if (found != null && fits(found))
+					return found;
+				found = Find(child, fits);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		/// <summary>Lets the message loop handle what is pending (timers, layout, paint).</summary>
 		public void Pump(int milliseconds = 200)
 		{
@@ -66,15 +123,33 @@ namespace Solvelin.Ace.UI.Tests
 		/// <summary>Disposes the program's windows on the UI thread and ends its message loop.</summary>
 		public void Dispose()
 		{
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 			Run(() =>
 			{
-				foreach (Form form in new System.Collections.Generic.List<Form>(System.Windows.Forms.Application.OpenForms.Cast<Form>()))
+				List<Form> forms = new List<Form>(System.Windows.Forms.Application.OpenForms.Cast<Form>());
+				forms.AddRange(App.WindowCollection);
+				foreach (Form form in forms)
 				{
-					if (form != App.AceBar)
+					if (form == App.AceBar || form.IsDisposed)
+						continue;
+					try
+					{
 						form.Dispose();
+					}
+					catch (Exception e)
+					{
+						Console.WriteLine("Disposing {0}: {1}", form, e);
+					}
 				}
+			});
+			// Mono finalizes what is left at shutdown, when the X connection is gone: finalize the
+			// discarded controls now, while it is open.
+			for (int i = 0; i < 3; i++)
+			{
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+			}
+			Run(() =>
+			{
 				App.AceBar.Dispose();
 				System.Windows.Forms.Application.ExitThread();
 			});
