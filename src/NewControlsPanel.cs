@@ -257,7 +257,7 @@ namespace Solvelin.Ace.UI
             IxnelixSplitterPanel panel = IxnelixSplitterPanel.GetIxnelixSplitterPanel(this);
             if (panel == null)
                 return;
-            if (panel.Status != IxnelixSplitterPanel.PanelStatus.ContainsControl)
+            if (panel.Status != IxnelixSplitterPanel.PanelStatus.Empty)
                 return;
             panel.ShowMenu(this, PointToClient(Cursor.Position));
         }
