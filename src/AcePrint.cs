@@ -182,6 +182,15 @@ namespace Solvelin.Ace.UI
 		{
 			Bitmap bmp;
 			
+			// For Mono: there is no gdi32 to copy the control's pixels with; GDI+ copies them from the screen.
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				bmp = new Bitmap(c.Width, c.Height);
+				using (Graphics shot = Graphics.FromImage(bmp))
+					shot.CopyFromScreen(c.PointToScreen(Point.Empty), Point.Empty, c.Size);
+				return bmp;
+			}
+
 			System.Drawing.Graphics g = c.CreateGraphics();
 			bmp = new Bitmap(c.Width,c.Height,g);
 			

@@ -219,7 +219,8 @@ namespace Solvelin.Ace.UI
 
         public override Size GetPreferredSize(Size constrainingSize)
         {
-            if (IsOnOverflow ||Owner.Orientation == Orientation.Vertical )
+            // Mono lays out a disposing strip with its already removed items
+            if (IsOnOverflow || Owner == null || Owner.Orientation == Orientation.Vertical )
             {
                 return DefaultSize;
             }

@@ -57,6 +57,15 @@ namespace Solvelin.Ace.UI
         return bmp;
       }
 
+      // For Mono: there is no gdi32 to copy the screen with; GDI+ copies it.
+      if (Type.GetType("Mono.Runtime") != null && rect.Width > 0 && rect.Height > 0)
+      {
+        Bitmap shot = new Bitmap(rect.Width, rect.Height);
+        using (Graphics g = Graphics.FromImage(shot))
+          g.CopyFromScreen(rect.Location, Point.Empty, rect.Size);
+        return shot;
+      }
+
       return null;
     }
 
@@ -88,6 +97,13 @@ namespace Solvelin.Ace.UI
         location.Y = Win32.GetSystemMetrics((int)SystemMetric.SM_YVIRTUALSCREEN);
         int width = Win32.GetSystemMetrics((int)SystemMetric.SM_CXVIRTUALSCREEN);
         int height = Win32.GetSystemMetrics((int)SystemMetric.SM_CYVIRTUALSCREEN);
+        // For Mono: there is no user32 to measure the virtual screen; WinForms measures it.
+        if (width == 0 && Type.GetType("Mono.Runtime") != null)
+        {
+          location = SystemInformation.VirtualScreen.Location;
+          width = SystemInformation.VirtualScreen.Width;
+          height = SystemInformation.VirtualScreen.Height;
+        }
 
         image = CaptureImage(new Rectangle(location.X, location.Y, width, height));
       }

@@ -194,6 +194,9 @@ namespace Solvelin.Ace.UI
         this.Size = new Size(5, 5);
         this.BackColor = Color.Black;
         this.FormBorderStyle = FormBorderStyle.FixedSingle;
+        // For Mono: a bordered form this small gets a negative client area, on which its painting fails.
+        if (Type.GetType("Mono.Runtime") != null)
+          this.FormBorderStyle = FormBorderStyle.None;
         this.TopMost = true;
       }
 

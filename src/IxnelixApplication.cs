@@ -38,6 +38,7 @@ namespace Solvelin.Ace.UI
 		private ObjectBrowser m_ObjectBrowser;
 		private Form m_ObjectBrowserForm;
 		private ErrorConsole m_ErrorConsole;
+		private IxnelixTrayForm m_TrayForm;
 		private Dictionary<string, DrawStyle> m_DrawStyles = new Dictionary<string, DrawStyle>();
 		private Image m_Image;
 		private Icon m_Icon;
@@ -67,6 +68,7 @@ namespace Solvelin.Ace.UI
 			IxnelixGui.Application = app;
 			app.LoadOptions();
 			app.LoadSkin();
+			IxnelixToolStripRenderer.OnSkinChanged();
 			app.m_Options.SkinFileChanged += delegate
 			{
 				app.LoadSkin();
@@ -81,6 +83,15 @@ namespace Solvelin.Ace.UI
 
 			AceControlsManager.Instance.LoadFrom(typeof(IxnelixApplication).Assembly);
 			app.OnAceApplicationEvent(AceApplicationEventType.ControlTypesLoaded, AceControlsManager.Instance, null);
+			// The clock and memory strip rides on the first notebook of every layout loaded.
+			app.AceApplicationEvent += delegate(object sender, AceApplicationEventArgs e)
+			{
+				IxnelixZone zone = app.m_ZoneCollection.SelectedZone;
+				if (e.EventType != AceApplicationEventType.LayoutLoaded || zone == null || zone.WindowViewCollection.Count == 0 || (app.m_TrayForm != null && !app.m_TrayForm.IsDisposed))
+					return;
+				app.m_TrayForm = new IxnelixTrayForm(zone.WindowViewCollection[0].IxnelixNotebook);
+				app.m_TrayForm.ShowDelayed();
+			};
 
 			if (!File.Exists(app.m_LayoutFilePath) || !app.LoadLayout(app.m_LayoutFilePath))
 			{
@@ -90,6 +101,7 @@ namespace Solvelin.Ace.UI
 			app.AdjustLayoutToScreen(true);
 			app.ExtraWindowCollection.ShowWindows();
 			app.OnAceApplicationEvent(AceApplicationEventType.Started, app, null);
+			app.m_AceBar.SetTrayInfo("disconnect1.ico", Locale.GetString("אין חיבור לספק הנתונים"));
 			return app;
 		}
 
@@ -269,6 +281,9 @@ namespace Solvelin.Ace.UI
 		{
 			if (AceApplicationEvent != null)
 				AceApplicationEvent(this, new AceApplicationEventArgs(eventType, data, data1));
+			// the loaded controls are notified of every application event
+			foreach (IIxnelixControl control in new List<IIxnelixControl>(AceControlsManager.LoadedControls))
+				AceControlsManager.NotifyEvent(control, eventType, data, data1);
 		}
 
 		#endregion
@@ -302,7 +317,10 @@ namespace Solvelin.Ace.UI
 			m_Screens.Clear();
 		}
 
-		private bool LoadLayout(string path)
+		/// <summary>
+		/// Replaces the layout with the one saved in path; false when the file can't be read.
+		/// </summary>
+		public bool LoadLayout(string path)
 		{
 			XmlDocument doc = new XmlDocument();
 			try
@@ -335,7 +353,8 @@ namespace Solvelin.Ace.UI
 			finally
 			{
 				m_IsLoading = false;
-				ProgressWin.Instance.Close();
+				// Hidden, not closed: Close disposes the shared window and the next load could not show it.
+				ProgressWin.Instance.Hide();
 			}
 			m_BarTickerXml = doc.SelectSingleNode("//Solvelin.Ace.UI.BarTicker") as XmlElement;
 			m_LayoutFilePath = path;
@@ -425,7 +444,8 @@ namespace Solvelin.Ace.UI
 		}
 
 		/// <summary>
-		/// Writes a layout that holds only the zone, its notebooks and their pages.
+		/// Writes a layout that holds only the zone, its notebooks, their pages and the controls
+		/// those pages show.
 		/// </summary>
 		public void SaveZone(IxnelixZone zone, string path)
 		{
@@ -445,7 +465,18 @@ namespace Solvelin.Ace.UI
 						pages.Add(pageView.IxnelixPage);
 				}
 			}
-			root.AppendChild(pages.GetXmlElement(doc));
+			HashSet<string> required = new HashSet<string>();
+			XmlElement pagesElement = pages.GetXmlElement(doc);
+			foreach (XmlNode page in pagesElement.ChildNodes)
+				IxnelixControlCollection.SetRequiredControlsFromPage((XmlElement)page, required);
+			IxnelixControlCollection controls = new IxnelixControlCollection();
+			foreach (IIxnelixControl control in AceControlsManager.Instance.LoadedControls)
+			{
+				if (required.Contains(control.Id))
+					controls.Add(control);
+			}
+			root.AppendChild(controls.GetXmlElement(doc));
+			root.AppendChild(pagesElement);
 			root.AppendChild(notebooks.GetXmlElement(doc));
 			root.AppendChild(zone.GetXmlElement(doc));
 			try
@@ -483,7 +514,14 @@ namespace Solvelin.Ace.UI
 						if (element == null)
 							continue;
 						object item = SaveableHelper.CreateBareFromElement(element);
-						if (item is IxnelixPageCollection)
+						if (item is IxnelixControlCollection)
+						{
+							IxnelixControlCollection controls = (IxnelixControlCollection)item;
+							controls.LoadFromElement(element);
+							foreach (IIxnelixControl control in controls)
+								AceControlsManager.Instance.LoadedControls.Add(control);
+						}
+						else if (item is IxnelixPageCollection)
 						{
 							IxnelixPageCollection pages = (IxnelixPageCollection)item;
 							pages.LoadFromElement(element);
@@ -525,8 +563,11 @@ namespace Solvelin.Ace.UI
 		public void LoadLayoutFromFile()
 		{
 			string path = AskLayoutFile(false, null);
-			if (path != null)
-				LoadLayout(path);
+			if (path != null && LoadLayout(path))
+			{
+				AdjustLayoutToScreen(true);
+				m_ExtraWindowCollection.ShowWindows();
+			}
 		}
 
 		public void LoadEmptyLayout()
@@ -577,6 +618,10 @@ namespace Solvelin.Ace.UI
 			}
 			foreach (IxnelixZone zone in m_ZoneCollection)
 				zone.AdjustLayoutToScreen(layoutScreens);
+			// the layout now fits the current screens: the next adjustment starts from them
+			m_Screens.Clear();
+			foreach (Screen screen in Screen.AllScreens)
+				m_Screens.Add(new AceScreen(screen));
 			if (!onInit)
 				Dirty = true;
 		}
@@ -636,13 +681,16 @@ namespace Solvelin.Ace.UI
 				settings == null ? "" : settings.ConnectionString);
 			if (value == null)
 				return;
-			if (settings == null)
-				config.ConnectionStrings.ConnectionStrings.Add(new ConnectionStringSettings(dbName, value));
-			else
-				settings.ConnectionString = value;
 			try
 			{
-				config.Save(ConfigurationSaveMode.Modified);
+				// For Mono: Configuration.Save drops the file's <dllmap> entries; the entry is written into the file as XML.
+				XmlDocument doc = new XmlDocument();
+				doc.Load(config.FilePath);
+				XmlElement strings = doc.DocumentElement["connectionStrings"] ?? (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement("connectionStrings"));
+				XmlElement add = strings.SelectSingleNode(string.Format("add[@name='{0}']", dbName)) as XmlElement ?? (XmlElement)strings.AppendChild(doc.CreateElement("add"));
+				add.SetAttribute("name", dbName);
+				add.SetAttribute("connectionString", value);
+				doc.Save(config.FilePath);
 				ConfigurationManager.RefreshSection("connectionStrings");
 			}
 			catch (Exception e)
@@ -706,9 +754,19 @@ namespace Solvelin.Ace.UI
 			}
 		}
 
+		/// <summary>
+		/// The draw style named after the object's class, or after the class name without its
+		/// "Ixnelix"/"Ace" prefix, the name the element reads it under ("IxnelixPage": "Page").
+		/// </summary>
 		public DrawStyle GetDrawStyle(object componentToStyle)
 		{
-			return GetDrawStyle(componentToStyle == null ? "" : componentToStyle.GetType().Name);
+			string name = componentToStyle == null ? "" : componentToStyle.GetType().Name;
+			foreach (string prefix in new string[] { "Ixnelix", "Ace" })
+			{
+				if (!m_DrawStyles.ContainsKey(name) && name.StartsWith(prefix) && m_DrawStyles.ContainsKey(name.Substring(prefix.Length)))
+					name = name.Substring(prefix.Length);
+			}
+			return GetDrawStyle(name);
 		}
 
 		/// <summary>
@@ -792,6 +850,7 @@ namespace Solvelin.Ace.UI
 
 		private void OnCurrentSkinChanged(SkinEventType type)
 		{
+			IxnelixToolStripRenderer.OnSkinChanged();
 			if (CurrentSkinChanged != null)
 				CurrentSkinChanged(this, new SkinEventArgs(type));
 		}
@@ -811,6 +870,12 @@ namespace Solvelin.Ace.UI
 				form.RightToLeft = RightToLeft.Yes;
 				form.StartPosition = FormStartPosition.CenterScreen;
 				form.Controls.Add(grid);
+				Button close = new Button();
+				close.Text = Locale.GetString("אישור");
+				close.Dock = DockStyle.Bottom;
+				close.DialogResult = DialogResult.OK;
+				form.Controls.Add(close);
+				form.AcceptButton = form.CancelButton = close;
 				form.ShowDialog(m_AceBar);
 			}
 			OnCurrentSkinChanged(SkinEventType.Colors | SkinEventType.Fonts);
@@ -889,7 +954,7 @@ namespace Solvelin.Ace.UI
 		public void ShowPropertyForObject(object aceObject, PropertyInfo pi)
 		{
 			ShowPropertiesForObject(aceObject);
-			m_ObjectBrowser.PropertyGrid.SelectAndFocusProperty(pi);
+			m_ObjectBrowser.SelectProperty(pi);
 		}
 
 		public void ShowAboutForm()

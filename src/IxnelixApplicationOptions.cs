@@ -646,9 +646,10 @@ namespace Solvelin.Ace.UI
 		/// </summary>
 		public virtual bool CloseHiddenDetails
 		{
-			get;
-			set;
+			get { return m_CloseHiddenDetails; }
+			set { m_CloseHiddenDetails = value; this.OnPropertyChanged(); }
 		}
+		private bool m_CloseHiddenDetails;
 		
 		/// <summary>
 		/// Cascade of x

@@ -27,7 +27,7 @@ namespace Solvelin.Ace.UI
   [IxnelixControl(false)]
   [ TypeConverter( typeof( IxnelixControlTypeConverter))]
 
-  public abstract class IxnelixControlBase : UserControl, IIxnelixControl
+  public abstract class IxnelixControlBase : UserControl, IIxnelixControl, IIxnelixGuiObject
   {
     /// <summary>
     /// The control is added to LoadedControls only when AceControlsManager.IsIxnelixControl accepts it

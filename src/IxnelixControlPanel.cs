@@ -417,6 +417,7 @@ namespace Solvelin.Ace.UI
 
 			if (m_ToolbarsManager != null)
 			{
+				m_ToolbarsManager.Refresh();
 				// The manager supplies the order. Each toolbar goes to the panel that matches its
 				// Edge, after the last toolbar already placed there.
 				List<AceToolBar> toolBars =

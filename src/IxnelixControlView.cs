@@ -456,10 +456,19 @@ namespace Solvelin.Ace.UI
                 }
 
                 IIxnelixControl link = aceLink.CreateControl();
+                // The panel shown so far is kept, undisposed, in the history for GoBack.
+                if (!m_ControlHistory.CanGoBack && !m_ControlHistory.CanGoForward) m_ControlHistory.Add(m_IxnelixControlPanel);
+                Control shownIn = m_IxnelixControlPanel.Parent;
+                m_IxnelixControlPanel = null;
                 IxnelixControl = link;
+                shownIn.Controls.Clear();
+                shownIn.Controls.Add(m_IxnelixControlPanel);
+                m_ControlHistory.Add(m_IxnelixControlPanel);
                 if (article != null)
                 {
                     article.AttachIxnelixControlView(this);
+                    article.RefreshText();
+                    article.RefreshNavigationButtons();
                 }
 
                 IxnelixGui.OnAceApplicationEvent(AceApplicationEventType.LinkNavigated, aceLink, link);

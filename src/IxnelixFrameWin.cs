@@ -847,8 +847,9 @@ namespace Solvelin.Ace.UI
         private void SetPanelDimensions()
         {
             m_Panel.Anchor = AnchorStyles.None;
-            m_Panel.Top = m_TopWidth;
+            // Left before Top: under Mono, setting Left alone can bring back an older Y.
             m_Panel.Left = m_SideWidth;
+            m_Panel.Top = m_TopWidth;
             m_Panel.Width = this.Width - 2 * m_SideWidth;
             m_Panel.Height = this.Height - m_TopWidth - m_BottomWidth;
             m_Panel.Anchor = AnchorStyles.Top

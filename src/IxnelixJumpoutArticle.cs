@@ -88,6 +88,8 @@ namespace Solvelin.Ace.UI
 			if (splitterPanel == null)
 				return;
 			int i = article.ControlViewCollection.SelectedIndex;
+			// the control moves: its article must not dispose it
+			aceControlView.IxnelixControlPanel.CanDispose = false;
 			article.ControlViewCollection.Remove(aceControlView);
 
 			// remove the control view, fill in place holder
@@ -95,6 +97,7 @@ namespace Solvelin.Ace.UI
 
 			// add the control, 
 			this.m_AceArticle.InternalAddIxnelixControlView(aceControlView, -1);
+			aceControlView.IxnelixControlPanel.CanDispose = true;
 			this.Text	= MLRenderer.GetInnerText(this.m_IxnelixControl.Caption);
 			
 			this.m_IxnelixControl.CaptionChanged += new EventHandler(this.value_CaptionChanged);
@@ -219,9 +222,11 @@ namespace Solvelin.Ace.UI
 			IxnelixControlView ixnelixControlView = IxnelixControlView.GetIxnelixControlView(ixnelixControl);
 			if (ixnelixControlView == null)
 				return;
+			ixnelixControlView.IxnelixControlPanel.CanDispose = false;
 			jumpoutIxnelixArticle.ControlViewCollection.Remove(ixnelixControlView);
 
 			splitterPanel.InternalAddControlView(ixnelixControlView, i);
+			ixnelixControlView.IxnelixControlPanel.CanDispose = true;
 
 			// everything OK		
 			this.m_PlaceHolderControl = null;

@@ -357,6 +357,7 @@ namespace Solvelin.Ace.UI
 			}
 
 			openFrameWindowCommand = new AceSimpleCommand(NewFrameWindowCaption, Util.ImageLoader.Load("Solvelin.Ace.UI.Resources.openframe.png;Ixnelix"), this, "OpenNewFrameWindow");
+			transformSplittersCommand = new AceSimpleCommand("הפוך לחלונות צפים", Util.ImageLoader.Load("Solvelin.Ace.UI.Resources.windows.png;Ixnelix"), this, "TransformSplitters");
 			if (SingleArticle)
 			{
 				tileFrameWindowsCommand = new AceSimpleCommand("סדר חלונות", Util.ImageLoader.Load("Solvelin.Ace.UI.Resources.TileWindowsHorizontal.png;Ixnelix"), this, "TileFrameWindows", new object[] { TileDirection.Horizontal });
@@ -566,6 +567,8 @@ namespace Solvelin.Ace.UI
 							break;
 						default:
 							Cursor = Cursors.Default;
+							if (RootPanel != null)
+								RootPanel.EndSplitMode();
 							break;
 					}
 					DoTransparentPanels();
@@ -1192,6 +1195,7 @@ namespace Solvelin.Ace.UI
 					commands.Add(startVerticalSplittingCommand);
 				}
 				commands.Add(openFrameWindowCommand);
+				commands.Add(transformSplittersCommand);
 				if (tileFrameWindowsCommand != null || cascadeFrameWindowsCommand != null)
 				{
 					commands.Add(AceSeparatorCommand.Instance);
@@ -1337,9 +1341,16 @@ namespace Solvelin.Ace.UI
 			return null;
 		}
 
+		/// <summary>
+		/// A new panel beside the control: its panel is cut in two, or, for a floating control, a
+		/// new floating frame opens.
+		/// </summary>
 		public IxnelixSplitterPanel CreateExtraPanel(IIxnelixControl control)
 		{
-			return null;
+			IxnelixSplitterPanel panel = IxnelixSplitterPanel.GetIxnelixSplitterPanel(control as Control);
+			if (panel != null && panel.ParentSplitter != null)
+				return panel.SplitAtPoint(new Point(panel.Width / 2, 1), Orientation.Vertical, IxnelixSplitterPanel.TopLevelSplitDirection.Right);
+			return IxnelixNotebook.OpenFloatingArticle(this, new IxnelixArticle()).IxnelixSplitterPanel;
 		}
 
 		[Saveable]

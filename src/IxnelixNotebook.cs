@@ -597,8 +597,20 @@ namespace Solvelin.Ace.UI
             {
                 // StartMenu events added later
                 nit.Click += OnStartMenuClick;
+                nit.MouseUp += OnStartMenuMouseUp;
             }
             return nit;
+        }
+
+        // a right click on a zone of the zones list shows that zone's menu
+        void OnStartMenuMouseUp(System.Object sender, MouseEventArgs e)
+        {
+            ToolStripMenuItem mi = sender as ToolStripMenuItem;
+            if (e.Button != MouseButtons.Right || mi.Tag == null || mi.Tag.ToString() != (rx)@"^getzone\((\d+)\)$")
+            {
+                return;
+            }
+            IxnelixGui.Application.ZoneCollection[int.Parse(rx.D1)].ShowMenu(this, PointToClient(Cursor.Position));
         }
 
         void MakeAppMenu()
@@ -1356,7 +1368,7 @@ namespace Solvelin.Ace.UI
                     return;
                 }
                 m_HasHorizontalMenu = value;
-                if (m_BarStripHost == null)
+                if (m_MenuStrip == null)
                 {
                     return;
                 }
@@ -1874,13 +1886,13 @@ namespace Solvelin.Ace.UI
         public override void LoadFromElement(XmlElement xmlElement)
         {
             m_AssignedXml = xmlElement;
+            m_Status = Status.XmlAssigned;
             if (Visible || !Application.LazyLoading)
             {
                 InternalLoadProperties();
                 return;
             }
             m_Id = xmlElement.GetAttribute("Id");
-            m_Status = Status.XmlAssigned;
         }
 
         private void InternalLoadProperties()

@@ -128,6 +128,10 @@ namespace Solvelin.Ace.UI
             m_MainPanel.RightToolStripPanel.MouseDown += TopToolStripPanel_MouseDown;
 
             m_MainPanel.LeftToolStripPanel.Join(m_DrawnPanelsToolStrip);
+            if (IxnelixGui.PageLeftEdgeToolbars)
+                m_MainPanel.LeftToolStripPanel.Join(m_CommandStrip);
+            else
+                m_MainPanel.TopToolStripPanel.Join(m_CommandStrip);
 
             m_IxnelixMesh.RootPanel.IgnoreResize = true;
             m_MainPanel.ContentPanel.Controls.Add(m_IxnelixMesh);
@@ -633,7 +637,7 @@ namespace Solvelin.Ace.UI
         public Image Image
         {
             get { return m_Image; }
-            set { }
+            set { m_Image = value; OnPropertyChanged(); }
         }
 
 

@@ -213,7 +213,14 @@ namespace Solvelin.Ace.UI {
             if (ma != null) ma.Activate();
         }
 
-        public void NavigateTo(IxnelixLink aceLink) {}
+        /// <summary>
+        /// A link dropped on the panel opens its control here.
+        /// </summary>
+        public void NavigateTo(IxnelixLink aceLink) {
+            IIxnelixControl c = aceLink.CreateControl();
+            AddControl(c);
+            IxnelixGui.OnAceApplicationEvent(AceApplicationEventType.LinkNavigated, aceLink, c);
+        }
 
         /// <summary>
         /// Removes the clue only if this panel owns it, so a call from any other panel leaves the
@@ -1169,13 +1176,14 @@ namespace Solvelin.Ace.UI {
                 // root. For example, with root R, the directory R\News\Sport becomes News\Sport,
                 // and its display text is the last segment, Sport.
                 string subDir = dirs[i].Replace(templatesDirPath, "");
-                subDir = System.Text.RegularExpressions.Regex.Replace(subDir, "^\\\\", "");
+                // [\\/]: for Mono, whose paths are separated by "/".
+                subDir = System.Text.RegularExpressions.Regex.Replace(subDir, "^[\\\\/]", "");
                 // The underscore check looks at the whole relative path, so it matches folders
                 // directly under the root whose names start with an underscore.
                 if (subDir == "" || subDir.StartsWith("_")) continue;
                 AocMenuInfo mi = new AocMenuInfo();
                 mi.Name = subDir + i;
-                mi.Text = System.Text.RegularExpressions.Regex.Replace(subDir, @"^.*\\", "" );
+                mi.Text = System.Text.RegularExpressions.Regex.Replace(subDir, @"^.*[\\/]", "" );
                 mi.Command = "";
                 // Folders that have no entries after recursion are skipped and do not count toward
                 // the cap, because j only increases when an entry is added.
@@ -1297,10 +1305,11 @@ namespace Solvelin.Ace.UI {
         }
 
             /// <summary>
-            /// For a docked template, the panel's current article is used, so an empty panel
-            /// returns false and MenuClick falls back. For a floating template a new article is
-            /// created and opened on the mesh, returning false when there is no mesh. Captions and
-            /// any data parsed from the parameter are applied at the end.
+            /// For a docked template, the panel's current article is used, or a new one that is
+            /// put in an empty panel; a file that is not an article template returns false and
+            /// MenuClick falls back. For a floating template a new article is created and opened
+            /// on the mesh, returning false when there is no mesh. Captions and any data parsed
+            /// from the parameter are applied at the end.
             /// </summary>
             private bool TryOpenArticleTemplate(string parm, bool openFloating) {
 
@@ -1312,6 +1321,7 @@ namespace Solvelin.Ace.UI {
                     a = new IxnelixArticle();
                 } else {
                     a = Control as IxnelixArticle;
+                    if (a == null && Status == PanelStatus.Empty) a = new IxnelixArticle();
                 }
                 if (a == null || !a.LoadArticleTemplate(controlSrc, openFloating)) return false;
 
@@ -1319,7 +1329,9 @@ namespace Solvelin.Ace.UI {
                     IxnelixMesh mesh = IxnelixMesh.GetMesh(this);
                     if (mesh == null) return false;
                     IxnelixNotebook.OpenFloatingArticle(mesh, a, true);
-                } 
+                } else if (Status == PanelStatus.Empty) {
+                    Control = a;
+                }
 
                 a.SetOpenCommandProperties(userCaption, tabCaption, data);
                 return true;

@@ -215,14 +215,17 @@ namespace Solvelin.Ace.UI
 						m_TimeLabel.Height = ClientRectangle.Height - 4;
 						m_TimeLabel.Width  = 4 + Convert.ToInt32(sizef.Width);
 						// Changing Width raises Resize, which runs HandleResize and measures
-						// again; this settles once the preferred width stops changing.
-						Width = this.PreferredSize.Width;
+						// again; this settles once the preferred width stops changing. A docked
+						// tray takes its parent's size: setting it would loop with the dock layout.
+						if (Dock == DockStyle.None)
+							Width = this.PreferredSize.Width;
 						break;
 					case FlowDirection.TopDown:
 					case FlowDirection.BottomUp:
 						m_TimeLabel.Height = 4 + Convert.ToInt32(sizef.Height);
 						m_TimeLabel.Width  = ClientRectangle.Width - 4;
-						Height = this.PreferredSize.Height;
+						if (Dock == DockStyle.None)
+							Height = this.PreferredSize.Height;
 						break;
 					default:
 						throw new AceException("{0} is not expected here", FlowDirection);
@@ -651,6 +654,9 @@ namespace Solvelin.Ace.UI
             FieldInfo fieldInfo = systemEventsType.GetField("_handlers", BindingFlags.Static | BindingFlags.GetField
                 | BindingFlags.FlattenHierarchy | BindingFlags.NonPublic);
 
+            // For Mono: its SystemEvents keeps no _handlers table, so there is nothing to unhook.
+            if (fieldInfo == null)
+                return;
             Object systemEvents = fieldInfo.GetValue(null);
 
             IDictionary handlers = systemEvents as IDictionary;

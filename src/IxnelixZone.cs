@@ -447,8 +447,6 @@ namespace Solvelin.Ace.UI
 			foreach (IxnelixNotebookView view in views)
 				WindowViewCollection.Remove(view);
 
-			m_WindowCollection.AfterInsert -= new EventHandler<CollectionEventArgs<IxnelixNotebookView>>(m_WindowCollection_AfterInsert);
-			m_WindowCollection.AfterRemove -= new EventHandler<CollectionEventArgs<IxnelixNotebookView>>(m_WindowCollection_AfterRemove);
 			zones.Remove(this);
 		}
 		public void AddWindow(string tabs)
@@ -521,9 +519,9 @@ namespace Solvelin.Ace.UI
 
 		public IxnelixNotebookView InternalAddWindow(IxnelixNotebookView aceWindowView)
 		{
-			bool create = aceWindowView == null;
+			bool create = aceWindowView == null || aceWindowView.IxnelixNotebook == null;
 
-			if (create)
+			if (aceWindowView == null)
 				aceWindowView = new IxnelixNotebookView();
 
 			this.WindowViewCollection.Add(aceWindowView);

@@ -715,6 +715,13 @@ namespace Solvelin.Ace.UI {
 			}
 		}
 
+		// Ends the split mode that SetSplitMode started, once the mesh is back to normal
+		internal void EndSplitMode() {
+			splitMode = false;
+			Capture = false;
+			Cursor = Cursors.Default;
+		}
+
 		// Cursor belongs to removeMode in splitter 
 		public void SetRemoveMode() {
 			splitMode = false;

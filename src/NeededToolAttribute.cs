@@ -79,7 +79,7 @@ namespace Solvelin.Ace.UI {
             foreach (Attribute a in attributes) {
                 NeededToolAttribute atr = (NeededToolAttribute)a;
                 IxnelixControlDescription aceControlDescription = atr.IxnelixControlDescription;
-                if (!lst.Contains(aceControlDescription)) {
+                if (aceControlDescription != null && !lst.Contains(aceControlDescription)) {
                     lst.Add(aceControlDescription);
                 }
             }

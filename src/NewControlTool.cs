@@ -287,9 +287,10 @@ namespace Solvelin.Ace.UI
                 return;
 
             Point p = menu.PointToClient(new Point(e.X, e.Y));
+            // Taken before the menu closes: for Mono, whose closed menu has no item at any point.
+            ToolStripMenuItem mi = menu.GetItemAt(p) as ToolStripMenuItem;
             menu.Close();
             m_Button.HideDropDown();
-            ToolStripMenuItem mi = menu.GetItemAt(p) as ToolStripMenuItem;
             DoMenuCommand(mi, e.Data, true);
         }
 

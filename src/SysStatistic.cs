@@ -18,6 +18,7 @@ namespace Solvelin.Ace.UI
         public SysStatistic()
         {
             InitializeComponent();
+            GetLoadedAssemlbies();
         }
 
         

@@ -25,7 +25,8 @@ namespace Solvelin.Ace.UI
 			ShowText();
 
 			this.MouseHover += OnMouseHover;
-			this.DoubleClick += new EventHandler(HandleDoubleClick);
+			// Mono's ToolStripControlHost does not pass on its control's DoubleClick
+			Label.DoubleClick += new EventHandler(HandleDoubleClick);
 		}
 
 		void HandleDoubleClick(object sender, EventArgs e)

@@ -549,6 +549,10 @@ namespace Solvelin.Ace.UI
 
 			BeginDrag +=new EventHandler(HandleBeginDrag);
 			EndDrag += new EventHandler(HandleEndDrag);
+			DragEnter += new DragEventHandler(HandleDragEnter);
+			DragDrop += new DragEventHandler(HandleDragDrop);
+			// Mono does not size an AutoSize strip in a ToolStripPanel to its items.
+			Layout += delegate { Size = PreferredSize; };
 
 			ParentChanged +=new EventHandler(HandleParentChanged);
 
@@ -976,6 +980,7 @@ namespace Solvelin.Ace.UI
 		public override List<ICommand> GetCurrentCommands(object caller)
 		{
 			List<ICommand> commands = new List<ICommand>();
+			commands.Add(m_NewPanelCommand);
 			return commands;
 		}
 

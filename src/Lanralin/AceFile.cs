@@ -110,16 +110,27 @@ namespace Lanralin
             return File.Exists(path) ? path : null;
         }
 
-        /// <summary>Files of the user's folder that match pattern, sorted by path.</summary>
-        public List<FileInfo> GetUserFiles(string dir, bool recursive, string subDir, string pattern)
+        /// <summary>
+        /// Files of the user's folder (not of its subfolders) that match pattern, sorted by name;
+        /// with includeSystem also the program folder's ones the user has no file of that name
+        /// for, as FindFile finds them.
+        /// </summary>
+        public List<FileInfo> GetUserFiles(string dir, bool includeSystem, string subDir, string pattern)
         {
             List<FileInfo> files = new List<FileInfo>();
             DirectoryInfo folder = new DirectoryInfo(Path.Combine(UserBase(dir), subDir ?? string.Empty));
             if (folder.Exists)
+                files.AddRange(folder.GetFiles(pattern));
+            DirectoryInfo sysFolder = new DirectoryInfo(Path.Combine(SysBase(dir), subDir ?? string.Empty));
+            if (includeSystem && sysFolder.Exists)
             {
-                files.AddRange(folder.GetFiles(pattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly));
-                files.Sort(delegate(FileInfo a, FileInfo b) { return string.Compare(a.FullName, b.FullName, StringComparison.OrdinalIgnoreCase); });
+                foreach (FileInfo file in sysFolder.GetFiles(pattern))
+                {
+                    if (FindUserFile(dir, file.Name, subDir) == null)
+                        files.Add(file);
+                }
             }
+            files.Sort(delegate(FileInfo a, FileInfo b) { return string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase); });
             return files;
         }
 

@@ -1,12 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Windows.Forms;
 using Solvelin.Ace.UI;
+using Solvelin.Ace.Util;
 
 namespace Solvelin.Ace
 {
     /// <summary>
     /// The object browser: a property grid (PropertyGrid) under a strip with the commands of the
-    /// object it refers to (ReferencedObject, which the grid sets to the object it shows).
+    /// object it refers to (ReferencedObject, which the grid sets to the object it shows), and
+    /// above the grid the property page that the object's class names by [AcePropertyPage].
     /// </summary>
     public class ObjectBrowser : UserControl
     {
@@ -15,6 +19,7 @@ namespace Solvelin.Ace
         private readonly ToolStrip m_CommandStrip = new ToolStrip();
         private readonly AceSPG m_Grid = new AceSPG();
         private object m_ReferencedObject;
+        private AcePropertyPage m_PropertyPage;
 
         #endregion
 
@@ -43,6 +48,7 @@ namespace Solvelin.Ace
             set
             {
                 m_ReferencedObject = value;
+                ShowPropertyPage(value);
                 m_CommandStrip.Items.Clear();
                 IIxnelixObject o = value as IIxnelixObject;
                 List<ICommand> commands = o == null ? null : o.GetCurrentCommands(this);
@@ -58,6 +64,37 @@ namespace Solvelin.Ace
         }
 
         #endregion
+
+        /// <summary>Selects the property pi of the object shown, in its property page or in the grid.</summary>
+        public void SelectProperty(PropertyInfo pi)
+        {
+            if (m_PropertyPage != null && m_PropertyPage.ContainsProperty(pi))
+                m_PropertyPage.SelectedProperty = pi;
+            else
+                m_Grid.SelectAndFocusProperty(pi);
+        }
+
+        /// <summary>Shows the property page of o's class (none when it names none) for o.</summary>
+        private void ShowPropertyPage(object o)
+        {
+            AcePropertyPageAttribute a = o == null ? null : Reflection.GetAttribute(typeof(AcePropertyPageAttribute), o.GetType()) as AcePropertyPageAttribute;
+            if (m_PropertyPage != null && (a == null || m_PropertyPage.GetType() != a.AcePropertyPageType))
+            {
+                Controls.Remove(m_PropertyPage);
+                m_PropertyPage.Dispose();
+                m_PropertyPage = null;
+            }
+            if (a == null)
+                return;
+            if (m_PropertyPage == null)
+            {
+                m_PropertyPage = (AcePropertyPage)Activator.CreateInstance(a.AcePropertyPageType);
+                m_PropertyPage.Dock = DockStyle.Top;
+                Controls.Add(m_PropertyPage);
+                Controls.SetChildIndex(m_PropertyPage, 1);
+            }
+            m_PropertyPage.SelectedObject = o;
+        }
 
         /// <summary>A menu item that runs command (with its sub-commands), or a separator.</summary>
         public static ToolStripItem ToolStripItemFromCommand(ICommand command)

@@ -38,9 +38,9 @@ namespace Solvelin.Ace.Util
             if (string.IsNullOrEmpty(location))
                 return null;
             string name = location.Split(';')[0];
-            if (ImagesFolder != null && name.StartsWith(ResourcePrefix))
+            if (ImagesFolder != null && (name.StartsWith(ResourcePrefix) || location.IndexOf(';') < 0))
             {
-                string file = Path.Combine(ImagesFolder, name.Substring(ResourcePrefix.Length));
+                string file = Path.Combine(ImagesFolder, name.StartsWith(ResourcePrefix) ? name.Substring(ResourcePrefix.Length) : name);
                 if (File.Exists(file))
                     return File.OpenRead(file);
             }

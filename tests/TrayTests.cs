@@ -1,0 +1,159 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Solvelin.Ace.UI.Tests
+{
+	/// <summary>
+	/// The tray icon and the status item (G1), the clock and memory strip (G2, L4), tray items (G3)
+	/// and the dimmer (G5).
+	/// </summary>
+	[Collection("Program")]
+	public class TrayTests
+	{
+		private readonly AppFixture F;
+
+		public TrayTests(AppFixture fixture)
+		{
+			F = fixture;
+		}
+
+		private IxnelixNotebook Notebook
+		{
+			get { return F.Run(() => F.App.ZoneCollection.SelectedZone.WindowViewCollection[0].IxnelixNotebook); }
+		}
+
+		private static void Raise(Control c, string onEvent)
+		{
+			typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+		}
+
+		[Fact]
+		public void TrayStatusFeedsTheNotebookStatusItemAndSeveralIconsTakeTurns()
+		{
+			IxnelixMainForm bar = (IxnelixMainForm)F.Run(() => F.App.AceBar);
+			StatusToolStripItem item = F.Run(() => Notebook.MainMenuStrip.Items.OfType<StatusToolStripItem>().Single());
+			string startText = F.Run(() => bar.StatusText);
+			string startIcon = F.Run(() => bar.StatusIconName);
+			Assert.Equal("אין חיבור לספק הנתונים", startText);
+			Assert.Equal(startText, F.Run(() => item.ToolTipText));
+			try
+			{
+				string[] icons = { "disconnect1.ico", "Solvelin.Ace.UI.Resources.disconnect1.ico;Ixnelix" };
+				F.Run(() => bar.SetTrayInfo(icons, "מתחבר"));
+				F.Pump(300);
+				Assert.Equal("מתחבר", F.Run(() => item.ToolTipText));
+				Assert.NotNull(F.Run(() => item.Image));
+				string first = F.Run(() => bar.StatusIconName);
+				Thread.Sleep(500);
+				F.Pump(100);
+				Assert.NotEqual(first, F.Run(() => bar.StatusIconName));
+				Assert.Contains(F.Run(() => bar.StatusIconName), icons);
+				F.Run(() => bar.SetTrayBalloon("בדיקה", "הודעה", 100));
+			}
+			finally
+			{
+				F.Run(() => bar.SetTrayInfo(startIcon, startText));
+			}
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
+		public void ClockStripRidesOnTheNotebookAndDoubleClickShowsMemoryThatAClickFrees()
+		{
+			IxnelixNotebook notebook = Notebook;
+			F.Pump(1200);
+			IxnelixTrayForm trayForm = F.Run(() => notebook.OwnedForms.OfType<IxnelixTrayForm>().Single());
+			Label label = F.Run(() => AppFixture.Find<Label>(trayForm.IxnelixTray, l => true));
+			try
+			{
+				F.Run(() =>
+				{
+					Assert.True(trayForm.Visible);
+					Assert.True(notebook.Bounds.Contains(trayForm.Location));
+					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
+
+					Raise(label, "OnDoubleClick");
+					Assert.True(F.App.Options.DisplayMemStatInTray);
+					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
+					Raise(label, "OnClick");
+					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
+
+					Raise(label, "OnDoubleClick");
+					Assert.False(F.App.Options.DisplayMemStatInTray);
+					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
+					// a click shows the time: no memory to free
+					Raise(label, "OnClick");
+				});
+			}
+			finally
+			{
+				F.Run(() => F.App.Options.DisplayMemStatInTray = false);
+			}
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
+		public void TrayItemsStandForObjectsWithTheirToolTips()
+		{
+			IxnelixTray tray = F.Run(() => Notebook.OwnedForms.OfType<IxnelixTrayForm>().Single().IxnelixTray);
+			object thing = new IxnelixApplicationOptions();
+			F.Run(() =>
+			{
+				ToolTip tips = (ToolTip)typeof(IxnelixTray).GetField("m_ToolTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
+				IxnelixTrayItem item = tray.AddItem(thing);
+				Assert.Same(item, tray.AddItem(thing));
+				Assert.Same(item, tray.GetTrayItem(thing));
+				Assert.Contains(item, tray.Controls.Cast<Control>());
+				Assert.Equal(new Size(16, 16), item.Size);
+				Assert.Equal(thing.ToString(), tips.GetToolTip(item));
+
+				// from another thread too
+				Thread other = new Thread(() => tray.SetToolTip(item, "מצב חדש"));
+				other.Start();
+				other.Join();
+				Application.DoEvents();
+				Assert.Equal("מצב חדש", tips.GetToolTip(item));
+
+				tray.RemoveItem(item);
+				Assert.Null(tray.GetTrayItem(thing));
+				Assert.DoesNotContain(item, tray.Controls.Cast<Control>());
+			});
+		}
+
+		[Fact]
+		public void DimmerGreysOverTheControlUntilStopped()
+		{
+			IxnelixNotebook notebook = Notebook;
+			try
+			{
+				F.Run(() => Dimmer.Start(notebook));
+				F.Pump(200);
+				F.Run(() =>
+				{
+					Form dim = Dimmer.DimForm;
+					Assert.True(dim.Visible);
+					Assert.Equal(notebook.Bounds, dim.Bounds);
+					Bitmap image = (Bitmap)dim.BackgroundImage;
+					// the menu bar, in the colour of its style, turned grey
+					Point menu = notebook.PointToScreen(new Point(notebook.ClientSize.Width - 20, notebook.MainMenuStrip.Top + 5));
+					Color c = image.GetPixel(menu.X - dim.Left, menu.Y - dim.Top);
+					Color style = F.App.GetMenuDrawStyle("Main/").BackColor;
+					Assert.NotEqual(style.R, style.B);
+					Assert.True(Math.Abs(c.R - c.G) <= 1 && Math.Abs(c.G - c.B) <= 1);
+					Assert.InRange(c.R, Math.Min(style.R, style.B), Math.Max(style.R, style.B));
+				});
+			}
+			finally
+			{
+				F.Run(() => Dimmer.Stop());
+			}
+			Assert.Null(F.Run(() => Dimmer.DimForm));
+		}
+	}
+}
