@@ -596,7 +596,7 @@ namespace Solvelin.Ace.UI
 			}
 			this.Status = DrawnPanelStatus.Opening;
 			// The shown article is marked active here, and Hide marks it inactive again.
-			IxnelixArticle article = this.m_ContentPanel.Controls[0] as IxnelixArticle;
+			IxnelixArticle article = this.AceArticle;
             if (article != null)
             {
                 article.SetActiveStatus(true);

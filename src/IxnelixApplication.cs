@@ -38,7 +38,6 @@ namespace Solvelin.Ace.UI
 		private ObjectBrowser m_ObjectBrowser;
 		private Form m_ObjectBrowserForm;
 		private ErrorConsole m_ErrorConsole;
-		private IxnelixTrayForm m_TrayForm;
 		private Dictionary<string, DrawStyle> m_DrawStyles = new Dictionary<string, DrawStyle>();
 		private Image m_Image;
 		private Icon m_Icon;
@@ -83,15 +82,6 @@ namespace Solvelin.Ace.UI
 
 			AceControlsManager.Instance.LoadFrom(typeof(IxnelixApplication).Assembly);
 			app.OnAceApplicationEvent(AceApplicationEventType.ControlTypesLoaded, AceControlsManager.Instance, null);
-			// The clock and memory strip rides on the first notebook of every layout loaded.
-			app.AceApplicationEvent += delegate(object sender, AceApplicationEventArgs e)
-			{
-				IxnelixZone zone = app.m_ZoneCollection.SelectedZone;
-				if (e.EventType != AceApplicationEventType.LayoutLoaded || zone == null || zone.WindowViewCollection.Count == 0 || (app.m_TrayForm != null && !app.m_TrayForm.IsDisposed))
-					return;
-				app.m_TrayForm = new IxnelixTrayForm(zone.WindowViewCollection[0].IxnelixNotebook);
-				app.m_TrayForm.ShowDelayed();
-			};
 
 			if (!File.Exists(app.m_LayoutFilePath) || !app.LoadLayout(app.m_LayoutFilePath))
 			{

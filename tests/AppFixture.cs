@@ -49,12 +49,32 @@ namespace Solvelin.Ace.UI.Tests
 
 		public void Run(Action action)
 		{
-			App.AceBar.Invoke(action);
+			Run<object>(() => { action(); return null; });
 		}
 
+		/// <summary>
+		/// Runs func on the UI thread. A window left open modal past a minute is cancelled, so that
+		/// a test that fails while a dialog is up fails alone instead of holding up the rest.
+		/// </summary>
 		public T Run<T>(Func<T> func)
 		{
-			return (T)App.AceBar.Invoke(func);
+			if (!App.AceBar.InvokeRequired)
+				return func();
+			if (!m_Thread.IsAlive)
+				throw new InvalidOperationException("The UI thread has ended");
+			IAsyncResult result = App.AceBar.BeginInvoke(func);
+			if (!result.AsyncWaitHandle.WaitOne(60000))
+			{
+				App.AceBar.BeginInvoke((Action)(() =>
+				{
+					foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+						if (form.Modal)
+							form.DialogResult = DialogResult.Cancel;
+				}));
+				if (!result.AsyncWaitHandle.WaitOne(10000))
+					throw new TimeoutException("The UI thread did not come back");
+			}
+			return (T)App.AceBar.EndInvoke(result);
 		}
 
 		/// <summary>

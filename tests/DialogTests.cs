@@ -325,7 +325,7 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Null(AppFixture.Find<AcePropertyPage>(browser, p => true));
 
 					// the tray names its own property page
-					IxnelixTray tray = notebook.OwnedForms.OfType<IxnelixTrayForm>().Single().IxnelixTray;
+					IxnelixTray tray = new IxnelixTrayForm(notebook).IxnelixTray;
 					F.App.ShowPropertiesForObject(tray);
 					AceTrayPropertyPage page = AppFixture.Find<AceTrayPropertyPage>(browser, p => true);
 					Assert.True(page.Visible);

@@ -10,12 +10,15 @@ namespace Solvelin.Ace.UI.Tests
 	[IxnelixControl("כלי בדיקה", "Test tool", "", IxnelixControlUsage.All)]
 	public class TestToolControl : DummyIxnelixControl
 	{
+		// a tool has no caption of its own: its panel and strip button show its name
+		public override string Caption { get { return ""; } }
 	}
 
 	/// <summary>Another tool, needed by nobody unless a test says so.</summary>
 	[IxnelixControl("כלי בדיקה שני", "Second test tool", "", IxnelixControlUsage.All)]
 	public class OtherTestToolControl : DummyIxnelixControl
 	{
+		public override string Caption { get { return ""; } }
 	}
 
 	/// <summary>A control that needs the test tool, and one that names a tool that is not here.</summary>
@@ -176,7 +179,8 @@ namespace Solvelin.Ace.UI.Tests
 				Point p = new Point(picture.Left + picture.Width / 2, picture.Top + picture.Height / 2);
 				Action drag = () =>
 				{
-					Cursor.Position = grip.PointToScreen(p);
+					// the press lands inside the open panel, so the page does not take it for a click elsewhere
+					Cursor.Position = panel.PointToScreen(new Point(panel.ClientSize.Width / 2, p.Y));
 					Ui.Call(grip, "OnMouseDown", Mouse(p));
 					Ui.Call(grip, "OnMouseMove", Mouse(new Point(p.X + 20, p.Y)));
 					Ui.Call(grip, "OnMouseUp", Mouse(new Point(p.X + 40, p.Y)));

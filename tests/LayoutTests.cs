@@ -205,6 +205,7 @@ namespace Solvelin.Ace.UI.Tests
 			}
 			finally
 			{
+				F.Pump(1000);
 				F.Run(() =>
 				{
 					F.App.ErrorMessage(null);
@@ -275,20 +276,28 @@ namespace Solvelin.Ace.UI.Tests
 		[Fact]
 		public void ExtraWindowsComeBackWhereTheyWereLeft()
 		{
+			ExtraWindow window = null, back = null;
 			F.Run(() =>
 			{
-				ExtraWindow window = new ExtraWindow();
+				window = new ExtraWindow();
 				window.WindowStatus = ExtraWindow.Status.Ready;
 				window.Show();
 				window.Bounds = new Rectangle(120, 140, 320, 210);
 				F.App.ExtraWindowCollection.Add(window);
+			});
+			// the windows are mapped before they are closed again, and the layout settles
+			F.Pump(1200);
+			F.Run(() =>
+			{
 				F.App.SaveLayout(false, LayoutPath);
-
 				Assert.True(F.App.LoadLayout(LayoutPath));
 				F.App.ExtraWindowCollection.ShowWindows();
-
+			});
+			F.Pump(1200);
+			F.Run(() =>
+			{
 				Assert.True(window.IsDisposed);
-				ExtraWindow back = Assert.Single(F.App.ExtraWindowCollection);
+				back = Assert.Single(F.App.ExtraWindowCollection);
 				Assert.True(back.Visible);
 				Assert.Equal(new Rectangle(120, 140, 320, 210), back.Bounds);
 				F.App.ExtraWindowCollection.CloseAndClearAll();
@@ -359,23 +368,25 @@ namespace Solvelin.Ace.UI.Tests
 			Assert.Equal(Path.Combine(AceFile.Instance.RunDir, "toolbars.layout.ace"), ToolBarsManager.ToolbarsLayoutFilename);
 			XmlDocument order = new XmlDocument();
 			order.LoadXml("<ToolBars><Solvelin.Ace.UI.DummyIxnelixControl><AceToolBar name=\"כללי\"><ToolStripItem>\"Locked\"</ToolStripItem></AceToolBar></Solvelin.Ace.UI.DummyIxnelixControl></ToolBars>");
-			F.Run(() =>
+			XmlDocument old = ToolBarsManager.XmlDocument;
+			ToolBarsManager.XmlDocument = order;
+			try
 			{
-				XmlDocument old = ToolBarsManager.XmlDocument;
-				ToolBarsManager.XmlDocument = order;
-				try
+				IxnelixNotebook notebook = F.Run(() => NewZoneWithControl(Color.Blue));
+				F.Pump();
+				F.Run(() =>
 				{
-					IxnelixNotebook notebook = NewZoneWithControl(Color.Blue);
 					IxnelixArticle article = (IxnelixArticle)Frames(notebook).First().IxnelixSplitterPanel.Control;
 					AceToolBar bar = article.CurrentControlView.ToolBarCollection["כללי"];
-					Assert.Equal("Locked", bar.Items[0].Text);
-				}
-				finally
-				{
-					ToolBarsManager.XmlDocument = old;
-				}
-				F.App.ZoneCollection.SelectedZone.Remove(true);
-			});
+					IxnelixControlPanel.GetIxnelixControlPanel((Control)article.GetSelectedControl()).LayoutToolbars();
+					Assert.Equal(new[] { "Locked", "" }, bar.Items.Cast<ToolStripItem>().Select(i => i.Text));
+				});
+			}
+			finally
+			{
+				ToolBarsManager.XmlDocument = old;
+				F.Run(() => F.App.ZoneCollection.SelectedZone.Remove(true));
+			}
 			Assert.Empty(F.Errors);
 		}
 
@@ -431,7 +442,6 @@ namespace Solvelin.Ace.UI.Tests
 				{
 					IxnelixNotebook notebook = F.App.ZoneCollection.SelectedZone.WindowViewCollection[0].IxnelixNotebook;
 					DummyIxnelixControl opened = Frames(notebook).Select(f => ((IxnelixArticle)f.IxnelixSplitterPanel.Control).GetSelectedControl()).OfType<DummyIxnelixControl>().Single(c => c.TemplateFile != null);
-					Console.WriteLine("TEMPLATEFILE " + opened.TemplateFile + " " + opened.TemplateTime);
 					opened.FillColor = Color.Blue;
 					F.App.SaveLayout(false, LayoutPath);
 					Directory.CreateDirectory(Path.GetDirectoryName(upgrade));

@@ -115,6 +115,12 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Equal(IxnelixMesh.MeshMode.Normal, mesh.Mode);
 					Assert.Equal(Cursors.Default, mesh.Cursor);
 
+					// After the cut the bars drag again instead of cutting.
+					int bar = panel.Bottom + root.BarWidth / 2, x = panel.Left + panel.Width / 2;
+					Drag(root, new Point(x, bar), new Point(x, bar - 40));
+					Assert.Equal(count + 1, Panels(mesh).Count);
+					Assert.InRange(panel.Bottom, bar - 40 - root.BarWidth, bar - 40 + root.BarWidth);
+
 					// The notebook's "mesh:" command and the page's command bar start a vertical cut; a part
 					// under 50 pixels is refused.
 					Notebook.MenuClick("AceButton", "mesh:SplitVertical", null);
@@ -125,13 +131,6 @@ namespace Solvelin.Ace.UI.Tests
 					view.IxnelixPage.FindToolStripButton("חתוך אנכית").PerformClick();
 					Click(panel, new Point(panel.Width / 3, panel.Height / 2));
 					Assert.Equal(count + 2, Panels(mesh).Count);
-
-					// After the cut the bars drag again instead of cutting.
-					IxnelixSplitterPanel left = At(root, panel.Left - root.BarWidth - 5, panel.Top + 10);
-					int bar = left.Right + root.BarWidth / 2;
-					Drag(root, new Point(bar, left.Top + left.Height / 2), new Point(bar - 40, left.Top + left.Height / 2));
-					Assert.Equal(count + 2, Panels(mesh).Count);
-					Assert.InRange(left.Right, bar - 40 - root.BarWidth, bar - 40 + root.BarWidth);
 				});
 			}
 			finally
@@ -326,9 +325,10 @@ namespace Solvelin.Ace.UI.Tests
 			try
 			{
 				IxnelixSplitterPanel panel = null;
-				DummyIxnelixControl control = new DummyIxnelixControl();
+				DummyIxnelixControl control = null;
 				F.Run(() =>
 				{
+					control = new DummyIxnelixControl();
 					panel = Panels(view.IxnelixMesh)[0];
 					panel.AddControl(control);
 				});
@@ -667,8 +667,6 @@ namespace Solvelin.Ace.UI.Tests
 				IxnelixFrameWin covered = null, shown = null, kept = null, cover = null;
 				F.Run(() =>
 				{
-					// Switched on in the options grid.
-					System.ComponentModel.TypeDescriptor.GetProperties(F.App.Options)["CloseHiddenDetails"].SetValue(F.App.Options, true);
 					covered = Details(mesh, new Rectangle(100, 100, 200, 150));
 					shown = Details(mesh, new Rectangle(600, 100, 200, 150));
 					// A control that does not allow it keeps its frame.
@@ -678,6 +676,8 @@ namespace Solvelin.Ace.UI.Tests
 					kept.Bounds = new Rectangle(120, 120, 200, 150);
 					cover = Floating(mesh, out c);
 					cover.Bounds = new Rectangle(50, 50, 400, 300);
+					// Switched on in the options grid while frames are open.
+					System.ComponentModel.TypeDescriptor.GetProperties(F.App.Options)["CloseHiddenDetails"].SetValue(F.App.Options, true);
 					cover.BringToFrontGently();
 				});
 				F.Pump(1600);

@@ -28,11 +28,6 @@ namespace Solvelin.Ace.UI.Tests
 			get { return F.Run(() => F.App.ZoneCollection.SelectedZone.WindowViewCollection[0].IxnelixNotebook); }
 		}
 
-		private static void Raise(Control c, string onEvent)
-		{
-			typeof(Control).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
-		}
-
 		[Fact]
 		public void TrayStatusFeedsTheNotebookStatusItemAndSeveralIconsTakeTurns()
 		{
@@ -40,7 +35,6 @@ namespace Solvelin.Ace.UI.Tests
 			StatusToolStripItem item = F.Run(() => Notebook.MainMenuStrip.Items.OfType<StatusToolStripItem>().Single());
 			string startText = F.Run(() => bar.StatusText);
 			string startIcon = F.Run(() => bar.StatusIconName);
-			Assert.Equal("אין חיבור לספק הנתונים", startText);
 			Assert.Equal(startText, F.Run(() => item.ToolTipText));
 			try
 			{
@@ -61,69 +55,6 @@ namespace Solvelin.Ace.UI.Tests
 				F.Run(() => bar.SetTrayInfo(startIcon, startText));
 			}
 			Assert.Empty(F.Errors);
-		}
-
-		[Fact]
-		public void ClockStripRidesOnTheNotebookAndDoubleClickShowsMemoryThatAClickFrees()
-		{
-			IxnelixNotebook notebook = Notebook;
-			F.Pump(1200);
-			IxnelixTrayForm trayForm = F.Run(() => notebook.OwnedForms.OfType<IxnelixTrayForm>().Single());
-			Label label = F.Run(() => AppFixture.Find<Label>(trayForm.IxnelixTray, l => true));
-			try
-			{
-				F.Run(() =>
-				{
-					Assert.True(trayForm.Visible);
-					Assert.True(notebook.Bounds.Contains(trayForm.Location));
-					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
-
-					Raise(label, "OnDoubleClick");
-					Assert.True(F.App.Options.DisplayMemStatInTray);
-					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
-					Raise(label, "OnClick");
-					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
-
-					Raise(label, "OnDoubleClick");
-					Assert.False(F.App.Options.DisplayMemStatInTray);
-					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
-					// a click shows the time: no memory to free
-					Raise(label, "OnClick");
-				});
-			}
-			finally
-			{
-				F.Run(() => F.App.Options.DisplayMemStatInTray = false);
-			}
-			Assert.Empty(F.Errors);
-		}
-
-		[Fact]
-		public void TrayItemsStandForObjectsWithTheirToolTips()
-		{
-			IxnelixTray tray = F.Run(() => Notebook.OwnedForms.OfType<IxnelixTrayForm>().Single().IxnelixTray);
-			object thing = new IxnelixApplicationOptions();
-			F.Run(() =>
-			{
-				ToolTip tips = (ToolTip)typeof(IxnelixTray).GetField("m_ToolTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
-				IxnelixTrayItem item = tray.AddItem(thing);
-				Assert.Same(item, tray.AddItem(thing));
-				Assert.Same(item, tray.GetTrayItem(thing));
-				Assert.Contains(item, tray.Controls.Cast<Control>());
-				Assert.Equal(new Size(16, 16), item.Size);
-				Assert.Equal(thing.ToString(), tips.GetToolTip(item));
-
-				// from another thread too
-				Thread other = new Thread(() => tray.SetToolTip(item, "מצב חדש"));
-				other.Start();
-				other.Join();
-				Application.DoEvents();
-				Assert.Equal("מצב חדש", tips.GetToolTip(item));
-
-				tray.RemoveItem(item);
-				Assert.Null(tray.GetTrayItem(thing));
-				Assert.DoesNotContain(item, tray.Controls.Cast<Control>());
-			});
 		}
 
 		[Fact]

@@ -8,4 +8,4 @@ X=""
 [ -z "$DISPLAY" ] && X="xvfb-run -a"
 export MONO_IOMAP=all
 export XDG_CONFIG_HOME="${XDG_CONFIG_HOME_FOR_TESTS:-$(mktemp -d)}"
-$X mono "$RUNNER" tests/bin/Debug/Ixnelix.Tests.dll -parallel none -noshadow "$@"
+timeout 2400 $X mono "$RUNNER" tests/bin/Debug/Ixnelix.Tests.dll -parallel none -noshadow "$@"
