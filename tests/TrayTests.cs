@@ -44,8 +44,10 @@ namespace Solvelin.Ace.UI.Tests
 				Assert.Equal("מתחבר", F.Run(() => item.ToolTipText));
 				Assert.NotNull(F.Run(() => item.Image));
 				string first = F.Run(() => bar.StatusIconName);
-				Thread.Sleep(500);
-				F.Pump(100);
+				// the icons take turns every half second
+				DateTime until = DateTime.Now.AddSeconds(5);
+				while (F.Run(() => bar.StatusIconName) == first && DateTime.Now < until)
+					F.Pump(100);
 				Assert.NotEqual(first, F.Run(() => bar.StatusIconName));
 				Assert.Contains(F.Run(() => bar.StatusIconName), icons);
 				F.Run(() => bar.SetTrayBalloon("בדיקה", "הודעה", 100));
