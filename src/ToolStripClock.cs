@@ -13,6 +13,9 @@ namespace Solvelin.Ace.UI
 		public ToolStripClock()
 			: base(new Label())
 		{
+			// Mono's ToolStripControlHost disposes its control from the finalizer too, after the
+			// window system is gone; the clock holds nothing that needs finalizing.
+			GC.SuppressFinalize(this);
 			TimeFormat = null;
 			Label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
