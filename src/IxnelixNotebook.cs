@@ -1011,6 +1011,7 @@ namespace Solvelin.Ace.UI
                 m_TabControl.ViewStyle = ViewStyle.Office2007;
                 m_TabControl.Style = UltraTabControlStyle.Window;
                 m_TabControl.Appearance.BorderAlpha = Infragistics.Win.Alpha.UseAlphaLevel;
+                m_TabControl.ImageList = IxnelixPage.ImageList;
                 m_TabControl.TabPadding = new Size(2, 3);
                 m_TabControl.InterTabSpacing = 3;
                 m_TabControl.TabOrientation = TabOrientation.BottomLeft;

@@ -38,7 +38,7 @@ namespace Solvelin.Ace.UI
         private DrawnPanelsToolStrip m_DrawnPanelsToolStrip = null;
         private IxnelixArticle m_Article = null;
 
-        private int m_ImageIndex = 0;
+        private int m_ImageIndex = -1;
         private string m_Caption = null;
         private Image m_Image = null;
 
@@ -637,7 +637,17 @@ namespace Solvelin.Ace.UI
         public Image Image
         {
             get { return m_Image; }
-            set { m_Image = value; OnPropertyChanged(); }
+            set
+            {
+                m_Image = value;
+                m_ImageIndex = -1;
+                if (value != null)
+                {
+                    m_ImageList.Images.Add(value);
+                    m_ImageIndex = m_ImageList.Images.Count - 1;
+                }
+                OnPropertyChanged();
+            }
         }
 
 

@@ -245,7 +245,7 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		[Fact]
-		public void ChangedImageIsThePagesAndIsSaved()
+		public void ChangedImageIsShownOnItsTabAndIsSaved()
 		{
 			F.Run(() =>
 			{
@@ -261,6 +261,9 @@ namespace Solvelin.Ace.UI.Tests
 					view.Image = image;
 					Assert.Same(image, page.Image);
 					Assert.Same(image, view.Image);
+					// The tab draws it.
+					UltraTab tab = Tabs(Notebook).Tabs.Cast<UltraTab>().Single(t => t.TabPage.Contains(page));
+					Assert.Equal(Color.Red.ToArgb(), ((Bitmap)Tabs(Notebook).ImageList.Images[tab.TabPage.ImageIndex]).GetPixel(8, 8).ToArgb());
 					string after = page.GetXmlElement(new System.Xml.XmlDocument()).GetAttribute("Image");
 					Assert.NotEqual(before, after);
 					Assert.NotEmpty(after);
