@@ -223,6 +223,10 @@ namespace Solvelin.Ace.UI
 
         protected virtual void HandleMouseDown(object sender, MouseEventArgs e)
         {
+            // Mono raises a strip's MouseDown over its items too; Windows raises only the item's.
+            ToolStrip strip = sender as ToolStrip;
+            if (strip != null && strip.GetItemAt(e.Location) != null)
+                return;
             Point mouseLoc = Control.MousePosition;
             foreach (DrawnPanel d in DrawnPanelCollection)
             {

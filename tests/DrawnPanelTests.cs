@@ -93,7 +93,7 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		[Fact]
-		public void StripButtonShowsItsPanelAndClosesTheOpenOneAnimatedWhenTheOptionSaysSo()
+		public void StripButtonShowsItsPanelAndClosesTheOpenOnesAnimatedWhenTheOptionSaysSo()
 		{
 			bool animate = F.Run(() => F.App.Options.AnimateDrawnPanelOpening);
 			WithPage(view =>
@@ -126,6 +126,12 @@ namespace Solvelin.Ace.UI.Tests
 						Assert.Equal(first.Parent.Height, first.Height);
 						Assert.True(Button(first).Checked);
 						Assert.Same(first, view.IxnelixPage.DrawnPanelCollection.SelectedPanel);
+
+						// a press and a click on the open panel's own button close it
+						Ui.Call(view.IxnelixPage.DrawnPanelsToolStrip, "OnMouseDown", Mouse(Button(first).Bounds.Location + new Size(2, 2)));
+						Button(first).PerformClick();
+						Assert.Equal(DrawnPanelStatus.Closed, first.Status);
+						Assert.False(Button(first).Checked);
 					});
 				}
 				finally
