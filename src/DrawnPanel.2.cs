@@ -96,6 +96,15 @@ namespace Solvelin.Ace.UI
 			}
 		}
 
+		protected override void OnParentChanged(ToolStrip oldParent, ToolStrip newParent)
+		{
+			base.OnParentChanged(oldParent, newParent);
+			// Mono measures the text again here as horizontal; setting the direction again measures it as drawn.
+			ToolStripTextDirection direction = TextDirection;
+			TextDirection = ToolStripTextDirection.Horizontal;
+			TextDirection = direction;
+		}
+
 		private void HandleDrawnPanelTextChanged(object sender, EventArgs e)
 		{
 			Text = MLRenderer.GetInnerText(m_DrawnPanel.Text);

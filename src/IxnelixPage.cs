@@ -655,6 +655,7 @@ namespace Solvelin.Ace.UI
         }
 
 
+        [Saveable]
         public DrawnPanelCollection DrawnPanelCollection
         {
             get { return m_DrawnPanelCollection; }

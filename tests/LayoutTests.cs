@@ -103,6 +103,30 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		[Fact]
+		public void ADrawnPanelComesBackWithItsToolOnItsPagesStrip()
+		{
+			F.Run(() =>
+			{
+				IxnelixNotebook notebook = NewZoneWithControl(Color.Green);
+				notebook.MenuClick("Main", "OpenTool", "SysStatistic");
+				notebook.MenuClick("AceButton", "SaveLayout", "");
+				Assert.True(F.App.LoadLayout(UserFile("layout.ace")));
+
+				IxnelixZone zone = F.App.ZoneCollection.SelectedZone;
+				IxnelixPage page = zone.WindowViewCollection[0].IxnelixNotebook.PageViewCollection.SelectedPageView.IxnelixPage;
+				DrawnPanel panel = page.DrawnPanelCollection.Cast<DrawnPanel>().Single();
+				Assert.IsType<SysStatistic>(panel.AceArticle.GetSelectedControl());
+				// its button on the strip at the left edge stands upright
+				ToolStripItem button = page.DrawnPanelsToolStrip.Items.OfType<DrawnPanelToolStripItem>().Single();
+				Assert.True(button.Width < button.Height);
+				button.PerformClick();
+				Assert.Equal(DrawnPanelStatus.Open, panel.Status);
+				RemoveZone(zone);
+			});
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
 		public void SaveZoneWritesTheZoneAndLoadSingleZoneAddsItAsANewZone()
 		{
 			string path = UserFile("zone-test.zone");
