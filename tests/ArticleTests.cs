@@ -219,6 +219,7 @@ namespace Solvelin.Ace.UI.Tests
 
 				article.MenuClick("Tab", "RemoveTab", "");
 				Assert.Equal("ב", article.CurrentControlView.Caption);
+				Assert.True(((Control)article.CurrentControlView.IxnelixControl).Visible);
 				Assert.Single(Ui.Controls(article));
 			});
 		}
