@@ -1135,7 +1135,17 @@ namespace Solvelin.Ace.UI
 		{
 			get
 			{
-				return m_RootPanel.Controls[0] as IxnelixSplitterPanel;
+				// The first panel of the root: the guide line that a bar drag shows stands before the panels,
+				// and a page turned into frames alone has no root.
+				if (m_RootPanel == null)
+					return null;
+				foreach (Control ctrl in m_RootPanel.Controls)
+				{
+					IxnelixSplitterPanel panel = ctrl as IxnelixSplitterPanel;
+					if (panel != null)
+						return panel;
+				}
+				return null;
 			}
 		}
 

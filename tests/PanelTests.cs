@@ -216,6 +216,10 @@ namespace Solvelin.Ace.UI.Tests
 
 					Drag(root, new Point(x, bar), new Point(x, bar + 30));
 					Assert.Equal(topHeight + 30, top.Height);
+					// the page's menu commands still reach a panel after a drag
+					int frames = mesh.AceFrameWinCollection.Count;
+					mesh.MenuClick("Mesh", "OpenFrameWindow", "");
+					Assert.Equal(frames + 1, mesh.AceFrameWinCollection.Count);
 					Assert.Equal(top.Bottom + root.BarWidth, bottom.Top);
 					Assert.Equal(rightBefore, right.Bounds);
 
@@ -638,6 +642,8 @@ namespace Solvelin.Ace.UI.Tests
 					IxnelixFrameWin frame = frames.Single(f => Control(f.IxnelixSplitterPanel) == one);
 					Assert.Contains(frames, f => Control(f.IxnelixSplitterPanel) == two);
 					Assert.Equal(bounds.Size + new Size(5, 5), frame.Size);
+					// the page's menu commands still run on a page of frames alone
+					mesh.MenuClick("Mesh", "OpenFrameWindow", "");
 				});
 			}
 			finally
