@@ -146,6 +146,8 @@ namespace Solvelin.Ace.UI.Tests
 				IxnelixPageView view = NewPage(notebook);
 				IxnelixPage page = view.IxnelixPage;
 				string caption = page.Caption;
+				// the focus inside the last page, as after a click in it
+				page.IxnelixMesh.RootPanel.Select();
 				view.MenuClick("Main", "Remove", null);
 				Assert.Equal(before, notebook.PageViewCollection.Count);
 				Assert.DoesNotContain(Tabs(notebook).Tabs.Cast<UltraTab>(), t => t.Text == caption);

@@ -186,7 +186,13 @@ namespace Infragistics.Win.UltraWinTabControl
 
 		public void Remove(UltraTab t)
 		{
-			m_Owner.ChangeTabs(delegate { m_Owner.TabPages.Remove(t.TabPage); });
+			m_Owner.ChangeTabs(delegate
+			{
+				// Mono's TabControl throws when its selected last page goes while the focus is in it: select another first.
+				if (t == m_Owner.SelectedTab && m_Owner.TabCount > 1)
+					m_Owner.SelectedIndex = t.Index > 0 ? t.Index - 1 : 1;
+				m_Owner.TabPages.Remove(t.TabPage);
+			});
 		}
 
 		public void RemoveAt(int i)
