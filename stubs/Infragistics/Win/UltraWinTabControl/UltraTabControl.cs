@@ -187,13 +187,6 @@ namespace Infragistics.Win.UltraWinTabControl
 				change();
 				if (selected != null && selected.TabControl == this)
 					base.SelectedIndex = selected.Index;
-				else if (selected != null && TabCount > 0)
-				{
-					// Mono leaves hidden the page that takes the removed selected page's place: select it again.
-					int index = base.SelectedIndex;
-					base.SelectedIndex = -1;
-					base.SelectedIndex = index;
-				}
 			}
 			finally
 			{
