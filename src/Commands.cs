@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTabs;
@@ -264,6 +265,7 @@ namespace Solvelin.Ace.UI
 			{
 				throw new AceException("NewPageCommand.UnExecute cannot be called unless NewPageCommand.Execute was called first");
 			}
+			m_NewPage = m_NewPageView.IxnelixPage.Clone(); // the notebook disposes a removed page
 			m_NewPageView.PerformRemove();
 		}
 	}
@@ -360,6 +362,7 @@ namespace Solvelin.Ace.UI
 	{
 		private IxnelixNotebook m_IxnelixNotebook = null;
 		private IxnelixPageView m_AcePageView = null;
+		private IxnelixPage m_Page = null;
 		private int m_Index = -1;
 
 		public RemovePageCommand(IxnelixPageView acePageView) : base(Locale.GetString("סגור דף"))
@@ -379,6 +382,7 @@ namespace Solvelin.Ace.UI
 				}
 			}
 			
+			m_Page = m_AcePageView.IxnelixPage.Clone(); // the notebook disposes a removed page
 			m_AcePageView.PerformRemove();
 			IApplication app = IxnelixGui.Application;
 			app.Dirty = true;
@@ -390,7 +394,7 @@ namespace Solvelin.Ace.UI
 			{
 				throw new AceException("RemovePageCommand.UnExecute cannot be called unless RemovePageCommand.Execute was called first");
 			}
-			m_IxnelixNotebook.InternalAddPage(m_AcePageView.IxnelixPage, m_Index);
+			m_AcePageView = m_IxnelixNotebook.InternalAddPage(m_Page, m_Index);
 			IApplication app = IxnelixGui.Application;
 			app.Dirty = true;
 		}
@@ -423,6 +427,7 @@ namespace Solvelin.Ace.UI
 	public class RemoveZoneCommand : BasicCommand 
 	{
 		IxnelixZone m_Zone = null;
+		List<IxnelixNotebookView> m_Views = null;
 		IApplication m_Application = null;
 		int m_Index = 0;
 		
@@ -436,6 +441,10 @@ namespace Solvelin.Ace.UI
 		public override void Execute()
 		{
 			m_Application.Dirty = true;
+			// the zone closes its removed notebooks, so copies come back on undo
+			m_Views = new List<IxnelixNotebookView>();
+			foreach (IxnelixNotebookView view in m_Zone.WindowViewCollection)
+				m_Views.Add(view.Clone());
 			m_Zone.InternalRemove();
 		}
 		public override void UnExecute()
@@ -449,6 +458,8 @@ namespace Solvelin.Ace.UI
 				m_Application.ZoneCollection.Add(m_Zone);
 			}
 			m_Application.ZoneCollection.InternalSetZone(m_Zone);
+			foreach (IxnelixNotebookView view in m_Views)
+				m_Zone.InternalAddWindow(view);
 		}
 	}
 	

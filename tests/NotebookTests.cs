@@ -319,14 +319,16 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.True(Book(newZone, 0).Visible);
 					newZone.Remove(true);
 
-					// RemoveZoneCommand
+					// RemoveZoneCommand: the zone comes back with its notebooks
+					int notebooks = zone.WindowViewCollection.Count;
 					zone.Remove(true);
 					Assert.DoesNotContain(zone, F.App.ZoneCollection);
 					Press(first.WindowViewCollection[0].IxnelixNotebook, Keys.Control | Keys.Z);
 					Assert.Contains(zone, F.App.ZoneCollection);
 					Assert.Same(zone, F.App.ZoneCollection.SelectedZone);
-					zone.MenuClick("CurrentZone", "AddWindow", "BottomLeft");
-					Assert.True(Book(zone, zone.WindowViewCollection.Count - 1).Visible);
+					Assert.Equal(notebooks, zone.WindowViewCollection.Count);
+					Assert.True(Book(zone, 0).Visible);
+					Assert.Equal(1, Book(zone, 0).PageViewCollection.Count);
 				}
 				finally
 				{

@@ -555,10 +555,41 @@ namespace Solvelin.Ace.UI.Tests
 					F.App.AceCommandManager.Undo();
 					Assert.Equal(before, notebook.PageViewCollection.Count);
 					Assert.Null(notebook.PageViewCollection.GetAcePageView(page));
+					F.App.AceCommandManager.Redo();
+					Assert.False(notebook.PageViewCollection[0].IxnelixPage.IsDisposed);
 				}
 				finally
 				{
-					ClosePages(notebook.PageViewCollection.GetAcePageView(page));
+					ClosePages(notebook.PageViewCollection[0]);
+				}
+			});
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
+		public void RemovedPageComesBackWithItsArticleOnUndo()
+		{
+			F.Run(() =>
+			{
+				IxnelixNotebook notebook = Notebook;
+				IxnelixPageView view = NewPage(notebook);
+				int index = notebook.PageViewCollection.IndexOf(view);
+				view.IxnelixMesh.RootPanel.IxnelixPanelCollection[0].AddControl(new DummyIxnelixControl());
+				view.MenuClick("Main", "Remove", null);
+				F.App.AceCommandManager.Undo();
+				IxnelixPageView back = notebook.PageViewCollection[index];
+				try
+				{
+					Assert.False(back.IxnelixPage.IsDisposed);
+					Assert.Equal(view.Caption, back.Caption);
+					IxnelixArticle article = (IxnelixArticle)back.IxnelixMesh.RootPanel.IxnelixPanelCollection[0].Control;
+					Assert.IsType<DummyIxnelixControl>(article.ControlViewCollection[0].IxnelixControl);
+					F.App.AceCommandManager.Redo();
+					Assert.DoesNotContain(back, notebook.PageViewCollection);
+				}
+				finally
+				{
+					ClosePages(back);
 				}
 			});
 			Assert.Empty(F.Errors);
