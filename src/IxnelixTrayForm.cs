@@ -65,7 +65,7 @@ namespace Solvelin.Ace.UI
 
 		void m_Timer_Tick(object sender, EventArgs e)
 		{
-			if (Owner.Visible)
+			if (Owner != null && Owner.Visible) // a layout load disposes the owner while a tick is pending
 			{
 				UpdateLocation((Form)Owner);
 
