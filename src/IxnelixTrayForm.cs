@@ -65,7 +65,7 @@ namespace Solvelin.Ace.UI
 
 		void m_Timer_Tick(object sender, EventArgs e)
 		{
-			if (Owner != null && Owner.Visible) // a layout load disposes the owner while a tick is pending
+			if (Owner.Visible)
 			{
 				UpdateLocation((Form)Owner);
 
