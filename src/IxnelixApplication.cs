@@ -82,6 +82,12 @@ namespace Solvelin.Ace.UI
 
 			AceControlsManager.Instance.LoadFrom(typeof(IxnelixApplication).Assembly);
 			app.OnAceApplicationEvent(AceApplicationEventType.ControlTypesLoaded, AceControlsManager.Instance, null);
+			// the clock and memory strip rides on the first notebook of every layout loaded
+			app.AceApplicationEvent += delegate(object sender, AceApplicationEventArgs e)
+			{
+				if (e.EventType == AceApplicationEventType.LayoutLoaded && app.m_WindowCollection.Count > 0)
+					new IxnelixTrayForm(app.m_WindowCollection[0]).ShowDelayed();
+			};
 
 			if (!File.Exists(app.m_LayoutFilePath) || !app.LoadLayout(app.m_LayoutFilePath))
 			{

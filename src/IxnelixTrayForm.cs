@@ -65,11 +65,15 @@ namespace Solvelin.Ace.UI
 
 		void m_Timer_Tick(object sender, EventArgs e)
 		{
-			if (Owner.Visible)
+			if (Owner != null && Owner.Visible) // a layout load disposes the owner while a tick is pending
 			{
 				UpdateLocation((Form)Owner);
 
+				bool ownerFocused = Owner.ContainsFocus;
 				Show();
+				// showing a form gives it the keys, which the strip does not take; they go back to the notebook
+				if (ownerFocused)
+					(((Form)Owner).ActiveControl ?? Owner).Focus();
 			}
 			m_Timer.Stop();
 

@@ -324,8 +324,8 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Same(panel, grid.SelectedObject);
 					Assert.Null(AppFixture.Find<AcePropertyPage>(browser, p => true));
 
-					// the tray names its own property page
-					IxnelixTray tray = new IxnelixTrayForm(notebook).IxnelixTray;
+					// the tray of the clock strip names its own property page
+					IxnelixTray tray = F.App.WindowCollection[0].OwnedForms.OfType<IxnelixTrayForm>().Single().IxnelixTray;
 					F.App.ShowPropertiesForObject(tray);
 					AceTrayPropertyPage page = AppFixture.Find<AceTrayPropertyPage>(browser, p => true);
 					Assert.True(page.Visible);

@@ -205,6 +205,7 @@ namespace Solvelin.Ace.UI.Tests
 				IxnelixNotebook empty = Assert.Single(zone.WindowViewCollection).IxnelixNotebook;
 				Assert.True(empty.Visible);
 				Assert.Single(empty.PageViewCollection);
+				Assert.Single(empty.OwnedForms.OfType<IxnelixTrayForm>());
 				Assert.True(F.App.LoadLayout(LayoutPath));
 			});
 			Assert.Empty(F.Errors);

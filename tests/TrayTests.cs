@@ -60,6 +60,72 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		[Fact]
+		public void ClockStripRidesOnTheFirstNotebookAndDoubleClickShowsMemoryThatAClickFrees()
+		{
+			F.Pump(1200);
+			F.Run(() =>
+			{
+				IxnelixNotebook notebook = F.App.WindowCollection[0];
+				IxnelixTrayForm strip = notebook.OwnedForms.OfType<IxnelixTrayForm>().Single();
+				Label label = AppFixture.Find<Label>(strip.IxnelixTray, l => true);
+				MethodInfo raise = typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
+				try
+				{
+					Assert.True(strip.Visible);
+					Assert.True(notebook.Bounds.Contains(strip.Location));
+					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
+					raise.Invoke(label, new object[] { EventArgs.Empty });
+					Assert.True(F.App.Options.DisplayMemStatInTray);
+					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
+					typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { EventArgs.Empty });
+					Assert.Matches(new Regex(@"^[\d,.\s]+$"), label.Text);
+					raise.Invoke(label, new object[] { EventArgs.Empty });
+					Assert.Matches(new Regex(@"^\d\d:\d\d:\d\d$"), label.Text);
+
+					// shown again over a focused notebook, the strip leaves the keys with it
+					notebook.Focus();
+					strip.Hide();
+					strip.ShowDelayed(10);
+				}
+				finally
+				{
+					F.App.Options.DisplayMemStatInTray = false;
+				}
+			});
+			F.Pump(300);
+			F.Run(() => Assert.True(F.App.WindowCollection[0].OwnedForms.Single().Visible && F.App.WindowCollection[0].ContainsFocus));
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
+		public void TrayItemsStandForObjectsWithTheirToolTips()
+		{
+			IxnelixTray tray = F.Run(() => F.App.WindowCollection[0].OwnedForms.OfType<IxnelixTrayForm>().Single().IxnelixTray);
+			object thing = new IxnelixApplicationOptions();
+			F.Run(() =>
+			{
+				ToolTip tips = (ToolTip)typeof(IxnelixTray).GetField("m_ToolTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
+				IxnelixTrayItem item = tray.AddItem(thing);
+				Assert.Same(item, tray.AddItem(thing));
+				Assert.Same(item, tray.GetTrayItem(thing));
+				Assert.Contains(item, tray.Controls.Cast<Control>());
+				Assert.Equal(thing.ToString(), tips.GetToolTip(item));
+
+				// from another thread too
+				Thread other = new Thread(() => tray.SetToolTip(item, "מצב חדש"));
+				other.Start();
+				other.Join();
+				Application.DoEvents();
+				Assert.Equal("מצב חדש", tips.GetToolTip(item));
+
+				tray.RemoveItem(item);
+				Assert.Null(tray.GetTrayItem(thing));
+				Assert.DoesNotContain(item, tray.Controls.Cast<Control>());
+			});
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
 		public void DimmerGreysOverTheControlUntilStopped()
 		{
 			IxnelixNotebook notebook = Notebook;
