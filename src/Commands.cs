@@ -446,6 +446,8 @@ namespace Solvelin.Ace.UI
 			foreach (IxnelixNotebookView view in m_Zone.WindowViewCollection)
 				m_Views.Add(view.Clone());
 			m_Zone.InternalRemove();
+			if (m_Application.ZoneCollection.SelectedZone == null && m_Application.ZoneCollection.Count > 0)
+				m_Application.ZoneCollection.SelectedZone = m_Application.ZoneCollection[0]; // on redo no caller selects one
 		}
 		public override void UnExecute()
 		{

@@ -329,6 +329,11 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Equal(notebooks, zone.WindowViewCollection.Count);
 					Assert.True(Book(zone, 0).Visible);
 					Assert.Equal(1, Book(zone, 0).PageViewCollection.Count);
+					// redone, the delete leaves a zone shown
+					Press(Book(zone, 0), Keys.Control | Keys.Y);
+					Assert.DoesNotContain(zone, F.App.ZoneCollection);
+					Assert.Same(F.App.ZoneCollection[0], F.App.ZoneCollection.SelectedZone);
+					Assert.True(F.App.ZoneCollection[0].WindowViewCollection[0].IxnelixNotebook.Visible);
 				}
 				finally
 				{
