@@ -1212,6 +1212,7 @@ namespace Solvelin.Ace.UI
 			}
 			OnAceApplicationEvent(AceApplicationEventType.Exiting, this, null);
 			Dimmer.Stop();
+			ClearLayout();
 			m_AceBar.Close();
 			System.Windows.Forms.Application.Exit();
 		}

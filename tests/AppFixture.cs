@@ -140,6 +140,12 @@ namespace Solvelin.Ace.UI.Tests
 			Run(() => System.Windows.Forms.Application.DoEvents());
 		}
 
+		/// <summary>Whether the UI thread ends within the time given.</summary>
+		public bool Ended(int milliseconds)
+		{
+			return m_Thread.Join(milliseconds);
+		}
+
 		/// <summary>Disposes the program's windows on the UI thread and ends its message loop.</summary>
 		public void Dispose()
 		{

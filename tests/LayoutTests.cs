@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -346,6 +346,33 @@ namespace Solvelin.Ace.UI.Tests
 			F.Pump();
 			Assert.False(F.Run(() => F.App.AceBar.IsDisposed));
 			Assert.Equal(saved, File.GetLastWriteTimeUtc(LayoutPath));
+		}
+
+		/// <summary>
+		/// Exit from the menu with two notebooks in the zone ends the program: started again in a
+		/// domain of its own, its message loop ends with no error and its notebooks are disposed.
+		/// </summary>
+		[Fact]
+		public void ExitWithTwoNotebooksEndsTheProgram()
+		{
+			AppDomain domain = AppDomain.CreateDomain("Exit", null, AppDomain.CurrentDomain.SetupInformation);
+			domain.DoCallBack(ExitWithTwoNotebooks);
+			Assert.Equal("ended, 0 errors, 2 notebooks disposed", domain.GetData("result"));
+		}
+
+		private static void ExitWithTwoNotebooks()
+		{
+			AppFixture f = new AppFixture();
+			List<IxnelixNotebook> notebooks = f.Run(() =>
+			{
+				IxnelixZone zone = f.App.ZoneCollection.SelectedZone;
+				zone.WindowViewCollection[0].IxnelixNotebook.MenuClick("AceButton", "zone:AddWindow", "");
+				f.App.Dirty = true;
+				return zone.WindowViewCollection.Cast<IxnelixNotebookView>().Select(v => v.IxnelixNotebook).ToList();
+			});
+			f.RunAnswering(() => notebooks[0].MenuClick("AceButton", "Exit", ""), "לא");
+			AppDomain.CurrentDomain.SetData("result", string.Format("{0}, {1} errors, {2} notebooks disposed",
+				f.Ended(10000) ? "ended" : "running", f.Errors.Count, notebooks.Count(n => n.IsDisposed)));
 		}
 
 		[Fact]
