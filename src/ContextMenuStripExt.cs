@@ -19,7 +19,7 @@ namespace Solvelin.Ace.UI
       var scr = Screen.FromPoint(pos);
       if(pos.X+this.Width > scr.WorkingArea.Right)
         pos.X = scr.WorkingArea.Right - this.Width;
-      Show(pos);
+      Location = pos;
     }
   }
 }

@@ -148,9 +148,6 @@ namespace Solvelin.Ace.UI
         	List<ICommand> cmds = ((IIxnelixObject)this.IxnelixControl).GetCurrentCommands(this);
 			foreach (ICommand cmd in cmds)
 				cms.Items.Add(ObjectBrowser.ToolStripItemFromCommand(cmd));
-
-			// show menu
-			cms.Show(Control.MousePosition);
 		}
 		#endregion
 

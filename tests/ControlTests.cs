@@ -183,6 +183,11 @@ namespace Solvelin.Ace.UI.Tests
 			Events.Add(args);
 		}
 
+		public override List<ICommand> GetCurrentCommands(object caller)
+		{
+			return new List<ICommand> { new AceSimpleCommand("בדיקה", (System.Drawing.Image)null, this, "MenuClick", "Main", "Test", "") };
+		}
+
 		bool IIxnelixControl.AllowInSplitter
 		{
 			get { return InSplitter; }
@@ -649,7 +654,8 @@ namespace Solvelin.Ace.UI.Tests
 
 					// the right-click menu of a tab deletes it
 					Cursor.Position = strip.PointToScreen(new System.Drawing.Point(first.X + 3, first.Y + 3));
-					Ui.Call(strip, "ContextMenuStrip_Opening", strip.ContextMenuStrip, new System.ComponentModel.CancelEventArgs());
+					strip.ContextMenuStrip.Show(strip, new System.Drawing.Point(first.X + 3, first.Y + 3));
+					Assert.True(strip.ContextMenuStrip.Visible);
 					strip.ContextMenuStrip.Close();
 					ToolStripItem delete = strip.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "מחק לשונית לשונית 2");
 					Assert.True(delete.Enabled);
@@ -934,6 +940,37 @@ namespace Solvelin.Ace.UI.Tests
 					jumpOut();
 					IxnelixGui.CloseAllJumpouts();
 					cameBack();
+				}
+				finally
+				{
+					IxnelixGui.CloseAllJumpouts();
+					Ui.RemovePage(page);
+				}
+			});
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
+		public void RightClickOnAJumpedOutControlShowsItsCommandsAndRunsThem()
+		{
+			Ui.Register();
+			F.Run(() =>
+			{
+				IxnelixPageView page = Ui.NewPage(F);
+				try
+				{
+					IxnelixSplitterPanel panel = Ui.EmptyPanels(page)[0];
+					panel.MenuClick("Main", "NewControl", typeof(TestDataControl).FullName);
+					TestDataControl c = (TestDataControl)Ui.Controls(Ui.Article(panel))[0];
+					JumpoutPlaceHolderControl holder = new JumpoutPlaceHolderControl();
+					holder.JumpoutControl = c;
+					IxnelixControlHelper.OpenJumpout(c, holder, System.Drawing.Rectangle.Empty);
+					ContextMenuStrip menu = JumpoutArticle.GetJumpoutArticle(c).ContextMenuStrip;
+					Ui.Call(JumpoutArticle.GetJumpoutArticle(c), "HandleMouseUp", c, new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+					Assert.True(menu.Visible);
+					menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "בדיקה").PerformClick();
+					Assert.Equal("Test", c.LastCommand);
+					menu.Close();
 				}
 				finally
 				{
