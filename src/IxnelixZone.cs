@@ -797,7 +797,7 @@ namespace Solvelin.Ace.UI
 				if (screenIndex != -1)
 				{
 					Rectangle layoutWorkingArea = layoutScreens[screenIndex].WorkingArea;
-					Rectangle currentWorkingArea = Screen.AllScreens[screenIndex].WorkingArea;
+					Rectangle currentWorkingArea = Screen.AllScreens[Math.Min(screenIndex, Screen.AllScreens.Length - 1)].WorkingArea;
 
 					// Calculate relative offsets
 					double factorWidth = (double)windowBounds.Width / layoutWorkingArea.Width;

@@ -255,6 +255,12 @@ namespace Solvelin.Ace.UI.Tests
 				}
 				XmlNodeList views = doc.SelectNodes("//Solvelin.Ace.UI.IxnelixNotebookView");
 				((XmlElement)views[views.Count - 1]).SetAttribute("Bounds", "0, 0, 2000, 3000");
+				// a notebook of the first zone was saved on a second screen, which is not here now
+				XmlElement second = (XmlElement)doc.SelectSingleNode("//Solvelin.Ace.UI.AceScreen").CloneNode(true);
+				second.SetAttribute("Bounds", "4000, 0, 4000, 3000");
+				second.SetAttribute("WorkingArea", "4000, 0, 4000, 3000");
+				doc.SelectSingleNode("//Solvelin.Ace.UI.AceScreen").ParentNode.AppendChild(second);
+				((XmlElement)views[0]).SetAttribute("Bounds", "4000, 0, 2000, 3000");
 				string edited = UserFile("screens.ace");
 				doc.Save(edited);
 				Assert.True(F.App.LoadLayout(edited));
@@ -266,6 +272,7 @@ namespace Solvelin.Ace.UI.Tests
 				Rectangle half = new Rectangle(area.X, area.Y, (int)Math.Round(0.5 * area.Width), area.Height);
 				Assert.Equal(half, view.Bounds);
 				Assert.Equal(half, view.IxnelixNotebook.Bounds);
+				Assert.Equal(half, F.App.ZoneCollection[0].WindowViewCollection[0].Bounds);
 				// the layout now fits these screens: adjusting again changes nothing
 				view.IxnelixNotebook.MenuClick("AceButton", "AdjustLayoutToScreen", "");
 				Assert.Equal(half, view.Bounds);
