@@ -494,7 +494,8 @@ namespace Solvelin.Ace.UI
                 }
 				foreach (IxnelixPage page in IxnelixGui.Application.PageCollection)
 				{
-					page.IxnelixMesh.RootPanel.SetBarWidth(value);
+					if (page.IxnelixMesh.RootPanel != null)
+						page.IxnelixMesh.RootPanel.SetBarWidth(value);
 				}
 				this.OnPropertyChanged();
 			}

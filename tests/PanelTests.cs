@@ -807,11 +807,15 @@ namespace Solvelin.Ace.UI.Tests
 		[Fact]
 		public void SplitterBarWidthOptionResizesTheBars()
 		{
+			// a page of floating frames alone, before this one, has no bars to resize
+			IxnelixPageView frames = NewPage();
 			IxnelixPageView view = NewPage();
 			try
 			{
 				F.Run(() =>
 				{
+					frames.IxnelixPage.FindToolStripButton("הפוך לחלונות צפים").PerformClick();
+					Assert.Null(frames.IxnelixMesh.RootPanel);
 					MultiSplitter root = view.IxnelixMesh.RootPanel;
 					IxnelixSplitterPanel top = At(root, 20, 20);
 					IxnelixSplitterPanel bottom = At(root, 20, root.Height - 20);
@@ -830,6 +834,7 @@ namespace Solvelin.Ace.UI.Tests
 			{
 				F.Run(() => F.App.Options.SplitterBarWidth = SplitterBarWidth.Thick);
 				Close(view);
+				Close(frames);
 			}
 			Assert.Empty(F.Errors);
 		}
