@@ -359,8 +359,10 @@ namespace Solvelin.Ace.UI
             if (controlView == null)
                 return;
 
+            controlView.IxnelixControlPanel.CanDispose = false;
             destinationArticle.ControlViewCollection.Remove(controlView);
             m_Source.InternalAddControlView(controlView, m_SourceIndex);
+            controlView.IxnelixControlPanel.CanDispose = true;
         }
     }
 

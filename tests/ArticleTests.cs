@@ -554,6 +554,12 @@ namespace Solvelin.Ace.UI.Tests
 				Ui.Call(other, "OnDragDrop", new DragEventArgs(new DataObject(view), 0, at.X, at.Y, DragDropEffects.All, DragDropEffects.Move));
 				Assert.Same(moved, Ui.Controls(other)[0]);
 				Assert.Same(refused, Ui.Controls(article).Single());
+				// undo moves the working control back, redo moves it again
+				F.App.AceCommandManager.Undo();
+				Assert.Same(moved, Ui.Controls(article)[0]);
+				Assert.False(((Control)moved).IsDisposed);
+				F.App.AceCommandManager.Redo();
+				Assert.Same(moved, Ui.Controls(other)[0]);
 
 				// onto an empty panel; a control not allowed in panels is refused there
 				view = IxnelixControlView.GetIxnelixControlView(moved);
