@@ -16,6 +16,7 @@ namespace Solvelin.Ace.UI
 		private Point m_Pt;
 		private Orientation m_Orientation;
 		private IIxnelixObject m_InnerControl = null;
+		private IxnelixSplitterPanel m_NewPanel = null;
 
 		public SplitAtPointCommand(IxnelixSplitterPanel aceSplitterPanel, Point pt, Orientation orientation)
 		{
@@ -30,7 +31,7 @@ namespace Solvelin.Ace.UI
 		{
 			if (m_InnerControl == null)
 			{
-				m_IxnelixSplitterPanel.InternalSplitAtPoint(m_Pt, m_Orientation);
+				m_NewPanel = m_IxnelixSplitterPanel.InternalSplitAtPoint(m_Pt, m_Orientation);
 			} 
 			else
 			{
@@ -42,8 +43,7 @@ namespace Solvelin.Ace.UI
 		
 		public override void UnExecute()
 		{
-			m_InnerControl = m_IxnelixSplitterPanel.Control;
-			m_IxnelixSplitterPanel.InternalClearAll();
+			TopLevelSplitCommand.Merge(m_IxnelixSplitterPanel, m_NewPanel);
 			IApplication app = IxnelixGui.Application;
 			app.Dirty = true;
 		}
@@ -95,8 +95,20 @@ namespace Solvelin.Ace.UI
 		
 		public override void UnExecute()
 		{
-			m_IxnelixSplitterPanel.InternalClearAll();
-			m_IxnelixSplitterPanel.Control = m_Control;
+			Merge(m_IxnelixSplitterPanel, m_NewPanel);
+		}
+
+		/// <summary>
+		/// Takes away the panel that a split of panel added and gives its room back to panel, as
+		/// the splitter's remove mode does; nothing when the split added none.
+		/// </summary>
+		internal static void Merge(IxnelixSplitterPanel panel, IxnelixSplitterPanel added)
+		{
+			if (added == null || added == panel)
+				return;
+			Rectangle whole = Rectangle.Union(panel.Bounds, added.Bounds);
+			panel.ParentSplitter.Controls.Remove(added);
+			panel.Bounds = whole;
 		}
 	} 
 }

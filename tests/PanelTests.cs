@@ -114,6 +114,12 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.IsType<SplitAtPointCommand>(LastUndo(F));
 					Assert.Equal(IxnelixMesh.MeshMode.Normal, mesh.Mode);
 					Assert.Equal(Cursors.Default, mesh.Cursor);
+					// undo merges the added panel back, redo cuts it again
+					F.App.AceCommandManager.Undo();
+					Assert.Equal(count, Panels(mesh).Count);
+					Assert.Equal(before, panel.Bounds);
+					F.App.AceCommandManager.Redo();
+					Assert.Equal(count + 1, Panels(mesh).Count);
 
 					// After the cut the bars drag again instead of cutting.
 					int bar = panel.Bottom + root.BarWidth / 2, x = panel.Left + panel.Width / 2;
@@ -170,10 +176,21 @@ namespace Solvelin.Ace.UI.Tests
 					// SplitAtPoint with an edge: returns the new panel, through the undo list.
 					panels = Panels(mesh);
 					IxnelixSplitterPanel b = panels.Except(new[] { a, third }).First();
+					DummyIxnelixControl inB = new DummyIxnelixControl();
+					b.AddControl(inB);
+					Rectangle whole = b.Bounds;
 					IxnelixSplitterPanel made = b.SplitAtPoint(new Point(b.Width / 2, b.Height / 2), Orientation.Horizontal, IxnelixSplitterPanel.TopLevelSplitDirection.Bottom);
 					Assert.Equal(Panels(mesh).Except(panels).Single(), made);
 					Assert.Equal(IxnelixSplitterPanel.PanelStatus.Empty, made.Status);
 					Assert.IsType<TopLevelSplitCommand>(LastUndo(F));
+					// undo takes the added panel away and the cut one keeps its content; redo cuts again
+					F.App.AceCommandManager.Undo();
+					Assert.Equal(panels.Count, Panels(mesh).Count);
+					Assert.Equal(whole, b.Bounds);
+					Assert.Same(inB, Control(b));
+					F.App.AceCommandManager.Redo();
+					Assert.Equal(panels.Count + 1, Panels(mesh).Count);
+					Assert.Same(inB, Control(b));
 
 					// SplitAtCenter: a panel with content is cut and the article dropped on it goes to the new half.
 					DummyIxnelixControl kept = new DummyIxnelixControl();
