@@ -1979,6 +1979,7 @@ namespace Solvelin.Ace.UI
                 case "NewPage":
                     {
                         IxnelixPageView view = InternalAddPage(null, -1);
+                        Application.Dirty = true;
                         IxnelixPage ap;
                         CommandToolStripButton bt;
                         if (view == null || view.IxnelixMesh == null)
@@ -2207,9 +2208,10 @@ namespace Solvelin.Ace.UI
                     zone.SwitchTo();
                     break;
                 case "NewZone":
+                    IxnelixZone current = zone;
                     IxnelixGui.Application.NewZone();
                     zone = IxnelixGui.Application.ZoneCollection.SelectedZone;
-                    if (zone != null)
+                    if (zone != null && zone != current)
                     {
                         zone.AddWindow(this);
                     }

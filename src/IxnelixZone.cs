@@ -515,6 +515,7 @@ namespace Solvelin.Ace.UI
 			aceNotebook.Bounds = oldNotebookView.Bounds;
 			aceNotebook.TabOrientation = oldNotebookView.TabOrientation;
 			InternalAddWindow(aceNotebook);
+			IxnelixGui.Dirty = true;
 		}
 
 		public IxnelixNotebookView InternalAddWindow(IxnelixNotebookView aceWindowView)

@@ -356,29 +356,39 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		/// <summary>
-		/// Exit from the menu with two notebooks in the zone ends the program: started again in a
-		/// domain of its own, its message loop ends with no error and its notebooks are disposed.
+		/// Exit from the menu, in the program started again in a domain of its own: a page and then a
+		/// notebook added from the menu after a save each bring the save prompt, and with two
+		/// notebooks in the zone the message loop ends with no error and the notebooks disposed.
 		/// </summary>
 		[Fact]
-		public void ExitWithTwoNotebooksEndsTheProgram()
+		public void ExitAsksAfterANewPageOrNotebookAndEndsTheProgramWithTwoNotebooks()
 		{
 			AppDomain domain = AppDomain.CreateDomain("Exit", null, AppDomain.CurrentDomain.SetupInformation);
 			domain.DoCallBack(ExitWithTwoNotebooks);
-			Assert.Equal("ended, 0 errors, 2 notebooks disposed", domain.GetData("result"));
+			Assert.Equal("0 unanswered, ended, 0 errors, 2 notebooks disposed", domain.GetData("result"));
 		}
 
 		private static void ExitWithTwoNotebooks()
 		{
 			AppFixture f = new AppFixture();
+			string saved = Path.Combine(Path.GetTempPath(), "exit-test.ace");
+			IxnelixNotebook book = f.Run(() => f.App.ZoneCollection.SelectedZone.WindowViewCollection[0].IxnelixNotebook);
+			// a page added from the menu after a save brings the prompt; cancelled, the program goes on
+			f.Run(() =>
+			{
+				f.App.SaveLayout(false, saved);
+				book.MenuClick("AceButton", "NewPage", "");
+			});
+			int unanswered = f.RunAnswering(() => book.MenuClick("AceButton", "Exit", ""), "בטל");
+			// so does a notebook; answered "no", the program ends
 			List<IxnelixNotebook> notebooks = f.Run(() =>
 			{
-				IxnelixZone zone = f.App.ZoneCollection.SelectedZone;
-				zone.WindowViewCollection[0].IxnelixNotebook.MenuClick("AceButton", "zone:AddWindow", "");
-				f.App.Dirty = true;
-				return zone.WindowViewCollection.Cast<IxnelixNotebookView>().Select(v => v.IxnelixNotebook).ToList();
+				f.App.SaveLayout(false, saved);
+				book.MenuClick("AceButton", "zone:AddWindow", "");
+				return f.App.ZoneCollection.SelectedZone.WindowViewCollection.Cast<IxnelixNotebookView>().Select(v => v.IxnelixNotebook).ToList();
 			});
-			f.RunAnswering(() => notebooks[0].MenuClick("AceButton", "Exit", ""), "לא");
-			AppDomain.CurrentDomain.SetData("result", string.Format("{0}, {1} errors, {2} notebooks disposed",
+			unanswered += f.RunAnswering(() => book.MenuClick("AceButton", "Exit", ""), "לא");
+			AppDomain.CurrentDomain.SetData("result", string.Format("{0} unanswered, {1}, {2} errors, {3} notebooks disposed", unanswered,
 				f.Ended(10000) ? "ended" : "running", f.Errors.Count, notebooks.Count(n => n.IsDisposed)));
 		}
 

@@ -85,6 +85,12 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Equal(0, F.RunAnswering(() => Home.MenuClick("AceButton", "NewZone", ""), "אשר"));
 					Assert.Equal(F.App.MaxAllowedZones, Zones.Count);
 					Assert.Same(opened.Last(), Zones.SelectedZone);
+					// a notebook's "new zone with this notebook" is refused the same way and adds no notebook
+					Zones.SelectedZone.MenuClick("CurrentZone", "AddWindow", "BottomLeft");
+					IxnelixNotebook book = Book(Zones.SelectedZone, 0);
+					Assert.Equal(0, F.RunAnswering(() => book.MenuClick("AceButton", "zone:NewZone", ""), "אשר"));
+					Assert.Same(opened.Last(), Zones.SelectedZone);
+					Assert.Single(Zones.SelectedZone.WindowViewCollection);
 				}
 				finally
 				{
