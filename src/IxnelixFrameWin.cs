@@ -669,7 +669,7 @@ namespace Solvelin.Ace.UI
             else
             {
                 m_Panel.Visible = false;
-                SetWindowPos((IntPtr)this.Handle, 0, newLeft, newTop, newWidth, newHeight, SWP_SHOWWINDOW | SWP_NOZORDER);
+                this.Bounds = new Rectangle(newLeft, newTop, newWidth, newHeight);
                 m_Panel.Visible = true;
             }
 

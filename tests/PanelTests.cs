@@ -535,6 +535,20 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Equal(new Point(160, 140), first.Location);
 				});
 
+				// Resized from its left and then its top edge, the opposite edge staying where it was.
+				Rectangle before = F.Run(() => first.Bounds);
+				foreach (Point[] drag in new[] { new[] { new Point(1, before.Height / 2), new Point(-29, before.Height / 2) }, new[] { new Point(before.Width / 2, 1), new Point(before.Width / 2, -19) } })
+				{
+					F.Run(() =>
+					{
+						Raise(first, "OnMouseDown", Mouse(drag[0]));
+						Raise(first, "OnMouseMove", Mouse(drag[1]));
+					});
+					F.Pump(150);
+					F.Run(() => Raise(first, "OnMouseUp", Mouse(drag[1])));
+				}
+				F.Run(() => Assert.Equal(Rectangle.FromLTRB(before.Left - 30, before.Top - 20, before.Right, before.Bottom), first.Bounds));
+
 				// It stays inside the mesh.
 				DragFrame(first, new Point(5000, 5000), pointer);
 				F.Run(() =>
