@@ -1030,6 +1030,8 @@ namespace Solvelin.Ace.UI
 
                 Controls.Add(m_TabControl);
                 Controls.Add(m_TabSpacePanel);
+                if (IsDetailsWindow)
+                    m_TabControl.HideTabHeader(true);
             }
         }
 

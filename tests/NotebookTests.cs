@@ -221,6 +221,18 @@ namespace Solvelin.Ace.UI.Tests
 						zone.MenuClick("CurrentZone", "AddWindow", "BottomLeft");
 						Book(zone, i + 1).DetailsType = DetailsWindowType.Item;
 					}
+					// the tab header is hidden however a details notebook was made
+					IxnelixNotebook made = new IxnelixNotebook();
+					made.DetailsType = DetailsWindowType.Item;
+					made.InternalAddPage(null, -1);
+					IxnelixNotebook clone = Book(zone, 1).Clone();
+					foreach (IxnelixNotebook detailsBook in new[] { Book(zone, 1), made, clone })
+					{
+						StdTabControl tabs = Ui.Get<StdTabControl>(detailsBook, "m_TabControl");
+						Assert.Equal(tabs.ClientRectangle, tabs.DisplayRectangle);
+					}
+					made.Dispose();
+					clone.Dispose();
 					XmlElement saved = zone.WindowViewCollection.GetXmlElement(new XmlDocument());
 					Assert.Equal(1, saved.ChildNodes.Count);
 
