@@ -388,6 +388,7 @@ namespace Solvelin.Ace.UI.Tests
 				return f.App.ZoneCollection.SelectedZone.WindowViewCollection.Cast<IxnelixNotebookView>().Select(v => v.IxnelixNotebook).ToList();
 			});
 			unanswered += f.RunAnswering(() => book.MenuClick("AceButton", "Exit", ""), "לא");
+			File.Delete(saved);
 			AppDomain.CurrentDomain.SetData("result", string.Format("{0} unanswered, {1}, {2} errors, {3} notebooks disposed", unanswered,
 				f.Ended(10000) ? "ended" : "running", f.Errors.Count, notebooks.Count(n => n.IsDisposed)));
 		}
