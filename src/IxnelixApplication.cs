@@ -65,6 +65,7 @@ namespace Solvelin.Ace.UI
 		{
 			IxnelixApplication app = new IxnelixApplication();
 			IxnelixGui.Application = app;
+			IxnelixGui.SplitterPanelInfoText = IxnelixMesh.NewFrameWindowCaption;
 			app.LoadOptions();
 			app.LoadSkin();
 			IxnelixToolStripRenderer.OnSkinChanged();

@@ -420,6 +420,32 @@ namespace Solvelin.Ace.UI.Tests
 			Assert.Empty(F.Errors);
 		}
 
+		/// <summary>A page left with no control shows the link in its middle; a click on it opens a chooser frame.</summary>
+		[Fact]
+		public void AnEmptyPageShowsTheLinkThatOpensAFrame()
+		{
+			IxnelixPageView view = NewPage();
+			try
+			{
+				IxnelixMesh mesh = view.IxnelixMesh;
+				F.Run(() => view.IxnelixPage.FindToolStripButton("הפוך לחלונות צפים").PerformClick());
+				F.Pump(200);
+				F.Run(() =>
+				{
+					LinkLabel link = AppFixture.Find<LinkLabel>(mesh, l => l.Parent == mesh);
+					Assert.Equal("הוסף חלון צף", link.Text);
+					Click(link, new Point(link.Width / 2, link.Height / 2));
+					IxnelixFrameWin frame = mesh.AceFrameWinCollection.Single();
+					Assert.Same(IxnelixArticle.NewControlsControl, ((IxnelixArticle)frame.IxnelixSplitterPanel.Control).ControlViewCollection[0].IxnelixControl);
+				});
+			}
+			finally
+			{
+				Close(view);
+			}
+			Assert.Empty(F.Errors);
+		}
+
 		[Fact]
 		public void ArrangeCascadesTheFramesAndTileAsksThenTilesThem()
 		{
