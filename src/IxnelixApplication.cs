@@ -340,11 +340,9 @@ namespace Solvelin.Ace.UI
 				{
 					BuildEmptyLayout();
 				}
-				else
+				else if (m_ZoneCollection.SelectedZone == null)
 				{
-					IxnelixZone selected = m_ZoneCollection.SelectedZone ?? m_ZoneCollection[0];
-					m_ZoneCollection.SelectedZone = null;
-					m_ZoneCollection.SelectedZone = selected;
+					m_ZoneCollection.SelectedZone = m_ZoneCollection[0];
 				}
 			}
 			finally

@@ -971,11 +971,15 @@ namespace Solvelin.Ace.UI
         {
             if (Visible)
             {
+                // a first show loads the saved properties; the bounds the view gave stay
+                Rectangle bounds = Bounds;
                 SetText(Caption);
                 SetMenuDrawStyles();
                 EnsureTabControlCreated();
                 MakeAppMenu();
                 InternalLoadProperties();
+                if (WindowState == FormWindowState.Normal)
+                    Bounds = bounds;
                 EnsureLocationInScreen();
                 SetActiveStatus(true);
             }

@@ -283,6 +283,67 @@ namespace Solvelin.Ace.UI.Tests
 			Assert.Empty(F.Errors);
 		}
 
+		/// <summary>
+		/// A layout saved with a notebook in each of two zones on a second screen that is not here now,
+		/// started in a program of its own: the notebook of the selected zone at start, and the other
+		/// on a switch to its zone, stand where the menu command that fits the layout would put them.
+		/// </summary>
+		[Fact]
+		public void StartFitsALayoutSavedOnMoreScreensToTheCurrentOnes()
+		{
+			Rectangle area = Screen.PrimaryScreen.WorkingArea;
+			Rectangle far = new Rectangle(area.Right, 0, 2 * area.Width, 2 * area.Height);
+			Rectangle saved = new Rectangle(far.X + 200, 200, area.Width / 2, area.Height / 2);
+			F.Run(() =>
+			{
+				IxnelixZone shown = ZoneTests.OpenZone(F, 1);
+				IxnelixZone other = ZoneTests.OpenZone(F, 1);
+				shown.SwitchTo();
+				F.App.SaveLayout(false, LayoutPath);
+				ZoneTests.CloseZones(F, shown, other);
+				XmlDocument doc = new XmlDocument();
+				doc.Load(LayoutPath);
+				foreach (XmlElement zone in doc.SelectNodes("//Solvelin.Ace.UI.IxnelixZone"))
+				{
+					if (zone.GetAttribute("Id") != shown.Id && zone.GetAttribute("Id") != other.Id)
+						zone.ParentNode.RemoveChild(zone);
+				}
+				XmlElement screen = (XmlElement)doc.SelectSingleNode("//Solvelin.Ace.UI.AceScreen");
+				XmlElement second = (XmlElement)screen.ParentNode.AppendChild(screen.CloneNode(true));
+				second.SetAttribute("Bounds", new RectangleConverter().ConvertToInvariantString(far));
+				second.SetAttribute("WorkingArea", new RectangleConverter().ConvertToInvariantString(far));
+				foreach (XmlElement view in doc.SelectNodes("//Solvelin.Ace.UI.IxnelixNotebookView"))
+				{
+					XmlElement notebook = (XmlElement)doc.SelectSingleNode("//Solvelin.Ace.UI.IxnelixNotebook[@Id='" + view.GetAttribute("IxnelixNotebook") + "']");
+					view.SetAttribute("Bounds", new RectangleConverter().ConvertToInvariantString(saved));
+					notebook.SetAttribute("LastKnownBounds", new RectangleConverter().ConvertToInvariantString(saved));
+					// no caption to set: the notebook loads its saved properties when first shown
+					view.RemoveAttribute("Caption");
+				}
+				doc.Save(LayoutPath);
+			});
+			AppDomain domain = AppDomain.CreateDomain("Screens", null, AppDomain.CurrentDomain.SetupInformation);
+			domain.DoCallBack(StartAndSwitchZones);
+			File.Delete(LayoutPath);
+			Rectangle fitted = new Rectangle(area.X + 200, area.Y + 200, (int)Math.Round(area.Width / 4.0), (int)Math.Round(area.Height / 4.0));
+			Assert.Equal(string.Format("{0} {0} 0 errors", fitted), domain.GetData("result"));
+		}
+
+		private static void StartAndSwitchZones()
+		{
+			AppFixture f = new AppFixture();
+			string result = f.Run(() =>
+			{
+				IxnelixNotebook shown = f.App.ZoneCollection[0].WindowViewCollection[0].IxnelixNotebook;
+				IxnelixNotebook other = f.App.ZoneCollection[1].WindowViewCollection[0].IxnelixNotebook;
+				string atStart = shown.Bounds.ToString();
+				shown.MenuClick("AceButton", "getzone", "1");
+				return atStart + " " + other.Bounds;
+			});
+			AppDomain.CurrentDomain.SetData("result", string.Format("{0} {1} errors", result, f.Errors.Count));
+			f.Dispose();
+		}
+
 		[Fact]
 		public void SaveLayoutWithCleanOrphansDropsTheControlsNoPageShows()
 		{
