@@ -491,6 +491,7 @@ namespace Solvelin.Ace.UI
                     ImageLoader.Load("Solvelin.Ace.UI.Resources.properties.png;Ixnelix"),
                     this, "ShowActiveControlProperties");
             m_CommandStrip.Items.Add(new CommandToolStripButton(m_ShowPropertiesCommand));
+            m_CommandStrip.Size = m_CommandStrip.GetPreferredSize(Size.Empty);
             m_NeedRebuildStrip = false;
         }
 

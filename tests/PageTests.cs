@@ -96,6 +96,27 @@ namespace Solvelin.Ace.UI.Tests
 		}
 
 		[Fact]
+		public void NewPageMenuShowsTheWholeCommandBarWithNothingInTheOverflow()
+		{
+			IxnelixPageView view = F.Run(() => NewPage(Notebook));
+			F.Pump(300);
+			F.Run(() =>
+			{
+				try
+				{
+					AceToolBar bar = CommandBar(view.IxnelixPage);
+					Assert.Equal(9, bar.Items.Count);
+					Assert.All(bar.Items.Cast<ToolStripItem>(), i => Assert.Equal(ToolStripItemPlacement.Main, i.Placement));
+				}
+				finally
+				{
+					ClosePages(view);
+				}
+			});
+			Assert.Empty(F.Errors);
+		}
+
+		[Fact]
 		public void NewPageWithFloatingWindowOpensAFrameAndFlashesItsButton()
 		{
 			IxnelixPageView view = null;
