@@ -213,6 +213,7 @@ namespace Solvelin.Ace.UI
 				backColor = this.DropDownItems[0].BackColor;
 			}
 
+			DisposeItems(this.DropDownItems);
 			this.DropDownItems.Clear();
 			foreach (Solvelin.Ace.ICommand subCommand in m_Command.SubCommands)
 			{
@@ -226,6 +227,21 @@ namespace Solvelin.Ace.UI
                 toolStripItem.BackColor = backColor;
                 this.DropDownItems.Add(toolStripItem);
             }
+		}
+
+		private static void DisposeItems(ToolStripItemCollection items)
+		{
+			for (int i = items.Count - 1; i >= 0; i--)
+			{
+				ToolStripItem item = items[i];
+				ToolStripDropDownItem dropDownItem = item as ToolStripDropDownItem;
+				if (dropDownItem != null && dropDownItem.HasDropDownItems)
+					DisposeItems(dropDownItem.DropDownItems);
+				Image image = item.Image;
+				item.Dispose();
+				if (image != null)
+					image.Dispose();
+			}
 		}
 
 		public override ToolStripItemDisplayStyle DisplayStyle
