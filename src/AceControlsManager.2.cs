@@ -24,6 +24,7 @@ namespace Solvelin.Ace.UI
         private AceControlsManager.NotifyEventDelegate m_NotifyEventHandler = null;
 
         IxnelixControlDescriptionCollection m_AvailableControlTypes = new IxnelixControlDescriptionCollection();
+        IxnelixControlDescriptionCollection m_FilteredControlTypes = new IxnelixControlDescriptionCollection();
         string m_ExcludeList = "";
 
         IxnelixControlCollection m_LoadedControls = new IxnelixControlCollection();
@@ -97,17 +98,16 @@ namespace Solvelin.Ace.UI
             // instance of the needed controls to the page
             IxnelixPage page = null;
             page = e.EventData as IxnelixPage;
-            if(page == null)
+            if(page != null)
             {
-                return;
+                IxnelixControlDescription[] neededTools = NeededToolAttribute.GetNeededTools(page);
+                if (neededTools == null || neededTools.Length == 0)
+                {
+                    return;
+                }
+                IxnelixControlDescription toolDescription = null;
+                DrawnPanelByNeededTools(neededTools, page.DrawnPanelCollection, ref toolDescription);
             }
-            IxnelixControlDescription[] neededTools = NeededToolAttribute.GetNeededTools(page);
-            if (neededTools == null || neededTools.Length == 0)
-            {
-                return;
-            }
-            IxnelixControlDescription toolDescription = null;
-            DrawnPanelByNeededTools(neededTools, page.DrawnPanelCollection, ref toolDescription);
             IIxnelixControl control = e.EventData as IIxnelixControl;
             page = e.EventData1 as IxnelixPage;
             if (control == null || page == null) return;
@@ -349,7 +349,7 @@ namespace Solvelin.Ace.UI
                 if (!exclude.Contains(description.Type.Name))
                     newrestList.Add(description);
             }
-            m_AvailableControlTypes = newrestList;
+            m_FilteredControlTypes = newrestList;
         }
         [AceObject()]
         public IxnelixControlDescriptionCollection AvailableControlTypes
@@ -357,7 +357,7 @@ namespace Solvelin.Ace.UI
             get 
             {
                 this.FilterAvailableType();
-                return m_AvailableControlTypes;
+                return m_FilteredControlTypes;
             }
         }
 

@@ -828,6 +828,8 @@ namespace Solvelin.Ace.UI.Tests
 			{
 				manager.ExcludeList = "";
 			}
+			// An emptied exclude list lists the excluded type again.
+			Assert.Contains(manager.AvailableControlTypes.Cast<IxnelixControlDescription>(), d => d.Type == typeof(TestExcludedControl));
 		}
 
 		[Fact]
