@@ -137,7 +137,11 @@ namespace Solvelin.Ace.UI
         internal void ReloadImage()
         {
             if ( ! string.IsNullOrEmpty(m_ImageName) )
+            {
                 m_Image = ImageLoader.Load(m_ImageName);
+                if (m_Image == null)
+                    m_Image = DefaultControlImage;
+            }
         }
 
         private string m_Description;
@@ -388,7 +392,8 @@ namespace Solvelin.Ace.UI
                 }
                 c = SaveableHelper.CreateBareFromElement(el) as IIxnelixControl;
                 inCreate = true;
-                c.LoadFromElement(el);
+                if (c != null)
+                    c.LoadFromElement(el);
             }
             catch (Exception e)
             {
