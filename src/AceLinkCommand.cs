@@ -201,7 +201,8 @@ namespace Solvelin.Ace.UI
             // moment.
             IxnelixControlView ixnelixView = IxnelixControlView.GetIxnelixControlView(m_IxnelixControl);
             Trace.Assert(ixnelixView != null);
-            ixnelixView.NavigateTo(this.AceLink);
+            if (ixnelixView != null)
+                ixnelixView.NavigateTo(this.AceLink);
         }
 
         /// <summary>
