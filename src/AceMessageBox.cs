@@ -196,7 +196,9 @@ namespace Solvelin.Ace.UI
                 owner = IxnelixGui.Application.AceBar;
             mb.ShowDialog(owner);
             IxnelixGui.Application.SuspendDesktopAlerts = false;
-            return mb.Result;
+            AceMessageBoxResult result = mb.Result;
+            mb.Dispose();
+            return result;
         }
 
         public static AceMessageBoxResult Show(IWin32Window owner, AceMessageBoxButtons buttons, string[] buttonsText, AceMessageBoxResult defaultButton, string title, string messageFmt, params object[] args)
