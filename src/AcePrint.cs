@@ -134,7 +134,15 @@ namespace Solvelin.Ace.UI
 			{
 				return;
 			}
-			PrintImage(img);
+			try
+			{
+				PrintImage(img);
+			}
+			finally
+			{
+				m_Image = null;
+				img.Dispose();
+			}
 		}
 
 		

@@ -455,6 +455,8 @@ namespace Solvelin.Ace.UI.Tests
 		private class PreviewCatcher : IMessageFilter
 		{
 			public PrintPreviewDialog Preview;
+			public Size Margins;
+			public Bitmap Paper;
 
 			public bool PreFilterMessage(ref Message m)
 			{
@@ -462,7 +464,17 @@ namespace Solvelin.Ace.UI.Tests
 				{
 					Preview = System.Windows.Forms.Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault();
 					if (Preview != null)
+					{
+						// The page is drawn while the preview is open, on black paper with a 10 pixel edge.
+						Paper = new Bitmap(Margins.Width + 20, Margins.Height + 20);
+						using (Graphics g = Graphics.FromImage(Paper))
+						{
+							g.Clear(Color.Black);
+							PrintPageEventArgs e = new PrintPageEventArgs(g, new Rectangle(new Point(10, 10), Margins), new Rectangle(Point.Empty, Paper.Size), null);
+							typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Preview.Document, new object[] { e });
+						}
 						Preview.DialogResult = DialogResult.Cancel;
+					}
 				}
 				return false;
 			}
@@ -475,7 +487,8 @@ namespace Solvelin.Ace.UI.Tests
 			F.Pump(300);
 			F.Run(() =>
 			{
-				PreviewCatcher catcher = new PreviewCatcher();
+				MultiSplitter root = view.IxnelixMesh.RootPanel;
+				PreviewCatcher catcher = new PreviewCatcher { Margins = root.Size };
 				System.Windows.Forms.Application.AddMessageFilter(catcher);
 				try
 				{
@@ -484,14 +497,8 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.False(catcher.Preview.Visible);
 
 					// The previewed document draws the snapshot of the mesh's panels and bars.
-					MultiSplitter root = view.IxnelixMesh.RootPanel;
-					Rectangle margins = new Rectangle(10, 10, root.Width, root.Height);
-					using (Bitmap paper = new Bitmap(root.Width + 20, root.Height + 20))
-					using (Graphics g = Graphics.FromImage(paper))
+					using (Bitmap paper = catcher.Paper)
 					{
-						g.Clear(Color.Black);
-						PrintPageEventArgs e = new PrintPageEventArgs(g, margins, new Rectangle(Point.Empty, paper.Size), null);
-						typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(catcher.Preview.Document, new object[] { e });
 						IxnelixSplitterPanel panel = root.IxnelixPanelCollection[0];
 						Assert.Equal(panel.BackColor.ToArgb(), paper.GetPixel(10 + panel.Left + panel.Width / 2, 10 + panel.Top + panel.Height / 2).ToArgb());
 						Assert.Equal(root.BackColor.ToArgb(), paper.GetPixel(10 + panel.Left - 2, 10 + panel.Top + panel.Height / 2).ToArgb());
