@@ -59,7 +59,7 @@ namespace Solvelin.Ace.UI
 					return;
 				if (value != null && !typeof(IIxnelixObject).IsAssignableFrom(value.GetType()))
 					throw new AceException("{0} isn't assignable from {1}", typeof(IIxnelixObject).FullName, value.GetType().FullName);
-				if (value != null && !m_AllowedObjectType.IsAssignableFrom(value.GetType()))
+				if (value != null && m_AllowedObjectType != null && !m_AllowedObjectType.IsAssignableFrom(value.GetType()))
 					throw new AceException("{0} isn't assignable from {1}", m_AllowedObjectType.FullName, value.GetType().FullName);
 				m_SelectedObject = value;
 				OnSelectedObjectChanged();
