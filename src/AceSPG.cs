@@ -24,6 +24,7 @@ namespace Solvelin.Ace.UI
 		private List<object> m_History = new List<object>();
 		private int m_HistoryIndex = -1;
 		private List<ICommand> m_Commands;
+		private List<ImageList> m_EnumImageLists = new List<ImageList>();
 
 		#region CTOR
 
@@ -177,11 +178,16 @@ namespace Solvelin.Ace.UI
 		private void BuildGrid(object dataObject)
 		{
 			Clear();
+			foreach (ImageList enumIl in m_EnumImageLists)
+				enumIl.Dispose();
+			m_EnumImageLists.Clear();
 			m_LinkedProperties.Clear();
 			if (dataObject == null)
 				return;
 			m_PropEnumsCache = new Dictionary<PropertyInfo, PropertyEnumerator>();
 			DisplayMode = DisplayModes.Categorized;
+			if (ImageList != null)
+				ImageList.Dispose();
 			ImageList = new ImageList();
 			ImageList.ColorDepth = ColorDepth.Depth32Bit;
 			List<PropertyInfo> properties = new List<PropertyInfo>(dataObject.GetType().GetProperties());
@@ -268,7 +274,10 @@ namespace Solvelin.Ace.UI
 				{
 					propEnum.Property.Feel = GetRegisteredFeel("list");
 					propEnum.Property.Value.ImageList = il;
+					m_EnumImageLists.Add(il);
 				}
+				else if (il != null)
+					il.Dispose();
 			}
 		}
 
@@ -428,6 +437,7 @@ namespace Solvelin.Ace.UI
 			{
 				if (m_SelectedObject == value)
 					return;
+				m_History.RemoveRange(m_HistoryIndex + 1, m_History.Count - m_HistoryIndex - 1);
 				m_History.Add(value);
 				m_HistoryIndex = m_History.Count - 1;
 				InternalSetObject(value);

@@ -277,6 +277,11 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.True(forward.Enabled);
 					forward.PerformClick();
 					Assert.Same(options.LayoutOptions, grid.SelectedObject);
+					// an object shown after going back drops the way forward
+					back.PerformClick();
+					F.App.ShowPropertiesForObject(F.App.ZoneCollection.SelectedZone);
+					back.PerformClick();
+					Assert.Same(options, grid.SelectedObject);
 
 					// select a property, and reset it to its default
 					options.LayoutOptions.MaxNumOfFiles = 7;
