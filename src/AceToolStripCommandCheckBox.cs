@@ -38,6 +38,15 @@ namespace Solvelin.Ace.UI
             SetImageAndText(Checked);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                m_Command.CheckedChanged -= new EventHandler(HandleCheckedChanged);
+            }
+            base.Dispose(disposing);
+        }
+
         private void SetImageAndText(bool check)
         {
             this.ToolTipText = (check && m_Command.CaptionTrue != null) ? m_Command.CaptionTrue : m_Command.Caption;
