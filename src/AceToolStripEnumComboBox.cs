@@ -35,6 +35,7 @@ namespace Solvelin.Ace.UI
 			m_PropertyInfo = pi;
 			ComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			ComboBox.SelectedIndexChanged += new EventHandler(ComboBox_SelectedIndexChanged);
+			ComboBox.HandleCreated += new EventHandler(ComboBox_HandleCreated);
 			
 			if (!pi.PropertyType.IsEnum)
 			{
@@ -71,6 +72,20 @@ namespace Solvelin.Ace.UI
 		void m_IxnelixControl_PropertiesChanged(object sender, EventArgs e)
 		{
 			SetCurrentValue();
+		}
+
+		private void ComboBox_HandleCreated(object sender, EventArgs e)
+		{
+			SetCurrentValueMethod();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && m_IxnelixControl != null)
+			{
+				m_IxnelixControl.PropertyChanged -= new EventHandler(m_IxnelixControl_PropertiesChanged);
+			}
+			base.Dispose(disposing);
 		}
 
 		void SetCurrentValue()
