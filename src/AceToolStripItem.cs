@@ -190,6 +190,16 @@ namespace Solvelin.Ace.UI
             return s;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_IxnelixControl != null)
+            {
+                m_IxnelixControl.PropertyChanged -= new EventHandler(HandlePropertyChanged);
+            }
+
+            base.Dispose(disposing);
+        }
+
         private IIxnelixControl m_IxnelixControl;
         private PropertyInfo m_PropertyInfo;
     }
