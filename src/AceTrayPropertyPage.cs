@@ -64,6 +64,13 @@ namespace Solvelin.Ace.UI
             m_ShowClock.Focus();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_SelectedAceTray != null)
+                m_SelectedAceTray.PropertyChanged -= HandleSelectedAceTrayPropertyChanged;
+            base.Dispose(disposing);
+        }
+
         public override bool ContainsProperty(PropertyInfo pi)
         {
             if (pi.Equals(m_ShowClockPI) || pi.Equals(m_ShowSecondsPI))
@@ -84,9 +91,9 @@ namespace Solvelin.Ace.UI
             }
             set
             {
-                if (value.Equals(m_ShowClockPI))
+                if (m_ShowClockPI.Equals(value))
                     m_ShowClock.Focus();
-                else if (value.Equals(m_ShowSecondsPI))
+                else if (m_ShowSecondsPI.Equals(value))
                     m_ShowSeconds.Focus();
             }
         }
