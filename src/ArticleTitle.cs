@@ -52,6 +52,7 @@ namespace Solvelin.Ace.UI
         delegate void SetBusyIndicatorDelegate(bool value);
 
         private Timer BusyAnimTimer = new Timer();
+        private EventHandler m_BusyTickHandler;
 
         private SetBusyIndicatorDelegate m_BusyIndicatorDelegate;
 
@@ -567,7 +568,8 @@ namespace Solvelin.Ace.UI
                 int CurrIndex = 0;
                 BusyAnimTimer.Interval = 50;
                 BusyAnimTimer.Start();
-                BusyAnimTimer.Tick += delegate(Object se, EventArgs ea)
+                BusyAnimTimer.Tick -= m_BusyTickHandler;
+                m_BusyTickHandler = delegate(Object se, EventArgs ea)
                 {
                     ImageList org = m_UseOkBusyIndicator ? m_BusyOkImageList : m_BusyImageList;
                     if (CurrIndex >= org.Images.Count)
@@ -577,6 +579,7 @@ namespace Solvelin.Ace.UI
                     Icon = (Bitmap)org.Images[CurrIndex++];
 
                 };
+                BusyAnimTimer.Tick += m_BusyTickHandler;
             }
             else
             {
