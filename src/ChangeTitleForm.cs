@@ -192,7 +192,7 @@ namespace Solvelin.Ace.UI
             this.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-            this.Text = "שנה שם";
+            base.Text = "שנה שם";
             this.TopMost = true;
             this.ResumeLayout(false);
             this.PerformLayout();
