@@ -25,10 +25,16 @@ namespace Solvelin.Ace.UI
             else
                 this.DisplayStyle = IxnelixGui.Application.Options.CommandsDisplayStyle;
 
-			this.Click += delegate(object sender, EventArgs e) { m_Command.Execute(); };
-			command.EnabledChanged += delegate(object sender, EventArgs e) { this.Enabled = command.Enabled;  };
-            command.VisibleChanged += delegate(object sender, EventArgs e) { this.Visible = command.Visible; };
+			this.Click += CommandButton_Click;
+			command.EnabledChanged += Command_EnabledChanged;
+            command.VisibleChanged += Command_VisibleChanged;
 		}
+
+		private void CommandButton_Click(object sender, EventArgs e) { m_Command.Execute(); }
+
+		private void Command_EnabledChanged(object sender, EventArgs e) { this.Enabled = m_Command.Enabled; }
+
+		private void Command_VisibleChanged(object sender, EventArgs e) { this.Visible = m_Command.Visible; }
 
 		public override bool Enabled
 		{
@@ -46,7 +52,9 @@ namespace Solvelin.Ace.UI
 			{
 				if (m_Command != null)
 				{
-					this.Click -= delegate(object sender, EventArgs e) { m_Command.Execute(); };
+					this.Click -= CommandButton_Click;
+					m_Command.EnabledChanged -= Command_EnabledChanged;
+					m_Command.VisibleChanged -= Command_VisibleChanged;
 				}
 
 				m_Command = null;
