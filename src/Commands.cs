@@ -451,7 +451,7 @@ namespace Solvelin.Ace.UI
 		}
 		public override void UnExecute()
 		{
-			if (m_Index >= 0 || m_Index < m_Application.ZoneCollection.Count -1)
+			if (m_Index >= 0 && m_Index < m_Application.ZoneCollection.Count)
 			{
 				m_Application.ZoneCollection.Insert(m_Index, m_Zone);
 			} 
