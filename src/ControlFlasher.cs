@@ -93,6 +93,7 @@ namespace Solvelin.Ace.UI
 			Point loc = m_Control.PointToScreen(Point.Empty);
 			m_Form.Location = loc;
 			m_Pen = new System.Drawing.Pen(FlashColor, FlashWidth);
+			Pen pen = m_Pen;
 
 			m_Form.Paint += new PaintEventHandler(this.HandleControlPaint);
 			m_Form.TopMost = true;
@@ -121,6 +122,7 @@ namespace Solvelin.Ace.UI
 					m_Form.Visible = false;
 					m_Form.Dispose();
 					t.Stop();
+					pen.Dispose();
 				}
 			};			
 			t.Start();
