@@ -115,7 +115,7 @@ namespace Solvelin.Ace.UI
         }
         else
         {
-          location = c.TopLevelControl.PointToScreen(c.Location);
+          location = c.Parent.PointToScreen(c.Location);
         }
 
         image = CaptureImage(new Rectangle(location, c.Size));
@@ -166,6 +166,7 @@ namespace Solvelin.Ace.UI
 
         m_DimForm.BackgroundImage = grayScale;
         m_DimForm.Size = grayScale.Size;
+        image.Dispose();
       }
 
       // The capture happens before Show, so the dim form never appears in its own screenshot.
