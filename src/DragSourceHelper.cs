@@ -32,11 +32,15 @@ namespace Solvelin.Ace.UI
          m_Control = control;
          control.MouseDown += HandleMouseDown;
          control.MouseMove += HandleMouseMove;
-         control.MouseLeave += delegate ( Object sender, EventArgs e) {m_DragPoint = Point.Empty;};
-         control.MouseUp += delegate ( Object sender, MouseEventArgs e) {m_DragPoint = Point.Empty;};
+         control.MouseLeave += HandleResetDragPoint;
+         control.MouseUp += HandleResetDragPoint;
          control.GiveFeedback += HandleGiveFeedback;
       }
       public void Abort()
+      {
+         m_DragPoint = Point.Empty;
+      }
+      private void HandleResetDragPoint( Object sender, EventArgs e)
       {
          m_DragPoint = Point.Empty;
       }
@@ -55,8 +59,8 @@ namespace Solvelin.Ace.UI
          m_Control = toolStripItem;
          toolStripItem.MouseDown += HandleMouseDown;
          toolStripItem.MouseMove += HandleMouseMove;
-         toolStripItem.MouseLeave += delegate ( Object sender, EventArgs e) {m_DragPoint = Point.Empty;};
-         toolStripItem.MouseUp += delegate ( Object sender, MouseEventArgs e) {m_DragPoint = Point.Empty;};
+         toolStripItem.MouseLeave += HandleResetDragPoint;
+         toolStripItem.MouseUp += HandleResetDragPoint;
       }
       protected void HandleMouseMove( Object sender, MouseEventArgs e)
       {
@@ -144,15 +148,15 @@ namespace Solvelin.Ace.UI
          {
             tsi.MouseDown -= HandleMouseDown;
             tsi.MouseMove -= HandleMouseMove;
-            tsi.MouseLeave -= delegate ( Object sender, EventArgs e) {m_DragPoint = Point.Empty;};
-            tsi.MouseUp -= delegate ( Object sender, MouseEventArgs e) {m_DragPoint = Point.Empty;};
+            tsi.MouseLeave -= HandleResetDragPoint;
+            tsi.MouseUp -= HandleResetDragPoint;
          }
          else if (c!=null)
          {
             c.MouseDown -= HandleMouseDown;
             c.MouseMove -= HandleMouseMove;
-            c.MouseLeave -= delegate ( Object sender, EventArgs e) {m_DragPoint = Point.Empty;};
-            c.MouseUp -= delegate ( Object sender, MouseEventArgs e) {m_DragPoint = Point.Empty;};
+            c.MouseLeave -= HandleResetDragPoint;
+            c.MouseUp -= HandleResetDragPoint;
             c.GiveFeedback -= HandleGiveFeedback;
          }
          m_Control = null;
