@@ -31,11 +31,16 @@ namespace Solvelin.Ace.UI
 
         private void HandleAfterRemove(object sender, CollectionEventArgs<DrawnPanel> e)
         {
-            // The selection is cleared only when the collection becomes empty; any other removal
-            // leaves SelectedIndex unchanged.
-            if (this.Count == 0)
+            // The selection is cleared when the collection becomes empty or the selected panel is
+            // removed; any other removal keeps SelectedIndex on the selected panel.
+            if (this.Count == 0 || e.Item == m_SelectedItem)
             {
                 m_SelectedIndex = -1;
+                m_SelectedItem = null;
+            }
+            else if (m_SelectedItem != null)
+            {
+                m_SelectedIndex = this.IndexOf(m_SelectedItem);
             }
             // Detaching the handler stops a removed panel from changing this collection's
             // selection.
@@ -101,6 +106,10 @@ namespace Solvelin.Ace.UI
                 if (order < iorder)
                 {
                     this.Insert(i, dp);
+                    if (i <= m_SelectedIndex)
+                    {
+                        m_SelectedIndex++;
+                    }
                     return;
                 }
             }
@@ -171,6 +180,7 @@ namespace Solvelin.Ace.UI
         /// it against Count.
         /// </summary>
         private int m_SelectedIndex = -1;
+        private DrawnPanel m_SelectedItem;
         /// <summary>
         /// Gets or sets the selected index of the collection.
         /// </summary>
@@ -189,6 +199,7 @@ namespace Solvelin.Ace.UI
                     return;
                 }
                 m_SelectedIndex = value;
+                m_SelectedItem = (value >= 0 && value < this.Count) ? this[value] : null;
                 this.OnSelectedIndexChanged();
             }
         }

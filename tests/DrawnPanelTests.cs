@@ -260,6 +260,15 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Empty(page.DrawnPanelCollection);
 					Assert.Null(Button(panel));
 					Assert.False(panel.Visible);
+
+					// Deleting a panel before the open one keeps the open one selected.
+					panel = OpenTool(view, "Tests.TestToolControl");
+					menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "חדש").PerformClick();
+					DrawnPanel open = page.DrawnPanelCollection[1];
+					Button(open).PerformClick();
+					Ui.Call(Button(panel), "OnMouseDown", Mouse(Point.Empty));
+					menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "מחק מאמר נשלף").PerformClick();
+					Assert.Same(open, page.DrawnPanelCollection.SelectedPanel);
 				}
 				finally
 				{
