@@ -47,6 +47,7 @@ namespace Solvelin.Ace.UI
       this.Location = new Point((screenRect.Left + ((screenRect.Width - this.Width) / 2)),
         (screenRect.Top + ((screenRect.Height - this.Height) / 2)));
       m_Messages = new List<string>();
+      Redraw();
     }
 
     public void AddMessage(string msg)
