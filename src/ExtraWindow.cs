@@ -190,8 +190,11 @@ namespace Solvelin.Ace.UI
         {
             // before minimizing we need to keep the original control
             // size and location !
-            this.HoldSize = this.Size;
-            this.HoldLocation = this.Location;
+            if (this.WindowState == FormWindowState.Normal)
+            {
+                this.HoldSize = this.Size;
+                this.HoldLocation = this.Location;
+            }
         }
 
         protected virtual void OnMaximizeRequest(EventArgs e)
@@ -211,9 +214,9 @@ namespace Solvelin.Ace.UI
             {
                 // Both handlers run before base.WndProc acts on the command, so the bounds they
                 // capture are still the normal, pre-command ones.
-                if (m.WParam.ToInt32() == 0xF020) // minimize
+                if ((m.WParam.ToInt32() & 0xFFF0) == 0xF020) // minimize
                     OnMinimizeRequest(EventArgs.Empty);
-                if (m.WParam.ToInt32() == 0xF030) // maximize
+                if ((m.WParam.ToInt32() & 0xFFF0) == 0xF030) // maximize
                     OnMaximizeRequest(EventArgs.Empty);
                 Logger.WriteInfo("commane {0}", m.WParam.ToInt32());
             }
