@@ -322,6 +322,10 @@ namespace Solvelin.Ace.UI
                     return;
                 }
 				this.m_CommandsDisplayStyle = value;
+                if (IxnelixGui.Application == null)
+                {
+                    return;
+                }
 				foreach (IxnelixPage page in IxnelixGui.Application.PageCollection)
 				{
 					page.SetDisplayStyle(value);
