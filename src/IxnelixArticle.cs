@@ -85,7 +85,7 @@ namespace Solvelin.Ace.UI
 			m_DragSourceHelper.BeforeStartDrag += new DragSourceHelperEventHandler(m_DragSourceHelper_BeforeStartDrag);
 
 			m_ArticleBody.Top = m_ArticleTitle.Bottom;
-			m_ArticleBody.Height = ClientRectangle.Height - m_ArticleBody.Height;
+			m_ArticleBody.Height = ClientRectangle.Height - m_ArticleTitle.Height;
 			m_ArticleBody.Dock = DockStyle.None;
 			m_ArticleBodyDispatcher = new MouseEventsDispatcher(m_ArticleBody, this, MouseEventsDispatcher.Events.Down);
 
