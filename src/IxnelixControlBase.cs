@@ -39,7 +39,8 @@ namespace Solvelin.Ace.UI
       // Matches the unlocked default; the Locked setter keeps AllowDrop equal to the inverse of
       // Locked.
       AllowDrop = true;
-      IxnelixGui.Application.CurrentSkinChanged += new SkinEventHandler( HandleCurrentSkinChanged);
+      if ( IxnelixGui.Application != null)
+        IxnelixGui.Application.CurrentSkinChanged += new SkinEventHandler( HandleCurrentSkinChanged);
 
       if( AceControlsManager.IsIxnelixControl( this) 
         && IxnelixGui.Application != null 
