@@ -194,7 +194,7 @@ namespace Solvelin.Ace.UI
             IxnelixPage page = IxnelixPage.GetPage(c);
             if (page == null)
             {
-                IxnelixNotebook n = GetNotebook(c.PointToScreen(c.Location));
+                IxnelixNotebook n = GetNotebook(c.PointToScreen(Point.Empty));
                 if (n != null)
                 {
                     if (n.PageViewCollection != null)
@@ -249,7 +249,7 @@ namespace Solvelin.Ace.UI
             IxnelixPage page = IxnelixPage.GetPage(c);
             if (page == null)
             {
-                IxnelixNotebook n = GetNotebook(c.PointToScreen(c.Location));
+                IxnelixNotebook n = GetNotebook(c.PointToScreen(Point.Empty));
                 if (n != null)
                 {
                     if (n.PageViewCollection != null)
@@ -549,6 +549,7 @@ namespace Solvelin.Ace.UI
                 catch(Exception e)
                 {
                     Logger.WriteInfo("Failed to load file {0}. {1}",fullItemsFileName,e.Message);
+                    doc = null;
                 }
             }
             else
