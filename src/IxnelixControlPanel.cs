@@ -92,7 +92,8 @@ namespace Solvelin.Ace.UI
 			}
 
 			HandleCreated += HandleHandleCreated;
-			m_RealContentPanel.MouseHover += HandleMouseHover;
+			if (m_RealContentPanel != null)
+				m_RealContentPanel.MouseHover += HandleMouseHover;
 		}
 
 		private void HandleHandleCreated(object sender, EventArgs e)
@@ -486,7 +487,8 @@ namespace Solvelin.Ace.UI
 								tb.SetBounds(lc.Left, lc.Bottom + 3, s.Width, s.Height);
 							}
 						}
-						tb.SetBounds(Margin.Left, 3, s.Width, s.Height);
+						if (c == 0)
+							tb.SetBounds(Margin.Left, 3, s.Width, s.Height);
 					}
 
 					// The toolbar is added after its bounds are set, so the next toolbar placed on
