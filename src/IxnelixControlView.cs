@@ -184,7 +184,9 @@ namespace Solvelin.Ace.UI
             p.Controls.Clear();
             p.Controls.Add(mcp);
             m_IxnelixControlPanel = mcp;
+            if (m_IxnelixControl != null) m_IxnelixControl.PropertyChanged -= this.HandleIxnelixControlPropertyChanged;
             m_IxnelixControl = mcp.IxnelixControl;
+            if (m_IxnelixControl != null) m_IxnelixControl.PropertyChanged += this.HandleIxnelixControlPropertyChanged;
             ToolsVisible = mcp.ToolsVisible;
 
 
@@ -246,7 +248,9 @@ namespace Solvelin.Ace.UI
             p.Controls.Clear();
             p.Controls.Add(mcp);
             m_IxnelixControlPanel = mcp;
+            if (m_IxnelixControl != null) m_IxnelixControl.PropertyChanged -= this.HandleIxnelixControlPropertyChanged;
             m_IxnelixControl = mcp.IxnelixControl;
+            if (m_IxnelixControl != null) m_IxnelixControl.PropertyChanged += this.HandleIxnelixControlPropertyChanged;
             ToolsVisible = mcp.ToolsVisible;
             IxnelixArticle article = IxnelixArticle.GetArticle(mcp);
             if (article != null)
@@ -312,7 +316,7 @@ namespace Solvelin.Ace.UI
 
             }
 
-            m_IxnelixControl.PropertyChanged += this.HandleIxnelixControlPropertyChanged;
+            if (m_IxnelixControl != null) m_IxnelixControl.PropertyChanged += this.HandleIxnelixControlPropertyChanged;
             OnPropertyChanged();
         }
 
