@@ -61,6 +61,13 @@ namespace Solvelin.Ace.UI {
             base.OnResize(e);
         }
 
+        protected override void Dispose(bool disposing) {
+            if (disposing) {
+                m_br.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         public string FailedControlName {
             get {
                 System.Diagnostics.Trace.Assert(!string.IsNullOrEmpty(m_FailedControlName));
