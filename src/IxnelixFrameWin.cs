@@ -631,6 +631,7 @@ namespace Solvelin.Ace.UI
                 int h = newHeight - t + newTop;
                 if (t < 0)
                 {
+                    h += t;
                     t = 0;
                 }
                 if (t > this.Parent.Height - m_TopWidth)
