@@ -134,6 +134,7 @@ namespace Solvelin.Ace.UI
             {
                 details.Dispose();
             }
+            g.Dispose();
 
         }
 
