@@ -582,10 +582,13 @@ namespace Solvelin.Ace.UI
             DialogResult result = inputForm.ShowDialog();
             if (result != DialogResult.OK)
             {
+                inputForm.Dispose();
                 return null;
             }
 
-            return inputForm.Text.Trim();
+            string text = inputForm.Text.Trim();
+            inputForm.Dispose();
+            return text;
         }
 
         public static string ChangeTitleDialog(string header, string orgUserCaption)
@@ -644,6 +647,7 @@ namespace Solvelin.Ace.UI
             DialogResult result = titleForm.ShowDialog();
             if (result != DialogResult.OK)
             {
+                titleForm.Dispose();
                 return orgUserCaption;
             }
 
@@ -658,6 +662,7 @@ namespace Solvelin.Ace.UI
                 capt += "!";
             }
 
+            titleForm.Dispose();
             return capt;
         }
 
