@@ -45,6 +45,7 @@ namespace Solvelin.Ace.UI
 
 		protected override void OnLoad(EventArgs e)
 		{
+			base.OnLoad(e);
 			Size = new Size(0, 0);
 		}
 
@@ -97,7 +98,14 @@ namespace Solvelin.Ace.UI
 			}
 
 			m_CurrentText = text;
-			notifyIcon.Text = IxnelixGui.Application.Caption + Environment.NewLine + text;
+			try
+			{
+				notifyIcon.Text = IxnelixGui.Application.Caption + Environment.NewLine + text;
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				notifyIcon.Text = IxnelixGui.Application.Caption;
+			}
 			if (!notifyIcon.Visible)
 				notifyIcon.Visible = true;
 
