@@ -183,7 +183,16 @@ namespace Solvelin.Ace.UI {
         }
 
         public Image Image {
-            get { return IxnelixControlHelper.GetIxnelixControlImage(this.ObjectType); }
+            get {
+                if (m_Image == null) {
+                    if (AceControlsManager.IsIxnelixControl(this.ObjectType)) {
+                        m_Image = IxnelixControlHelper.GetIxnelixControlImage(this.ObjectType);
+                    } else {
+                        m_Image = ImageLoader.GetImageForType(this.ObjectType);
+                    }
+                }
+                return m_Image;
+            }
         }
 
         #region ISaveable members
@@ -232,6 +241,7 @@ namespace Solvelin.Ace.UI {
             }
             XmlElement elem = Data;
             if (elem != null && id != null) {
+                elem = (XmlElement)elem.CloneNode(true);
                 elem.SetAttribute("Id", id);                
             }
             obj.LoadFromElement(elem);
