@@ -123,13 +123,13 @@ namespace Solvelin.Ace.UI {
 
         /// <summary>
         /// Unhooks the application-level skin handler so the application stops referencing this
-        /// panel. It also detaches the click handler from the shared clue and stops the shared
-        /// dispatcher.
+        /// panel. It also detaches the click handler from the shared clue when this panel holds
+        /// it, and stops the shared dispatcher.
         /// </summary>
         protected override void Dispose(bool disposing) {
             if(disposing) {
                 IxnelixGui.Application.CurrentSkinChanged -= HandleCurrentSkinChanged;
-                if (m_NewControlsPanel != null)
+                if (m_NewControlsPanel != null && m_NewControlsPanel.Parent == this)
                     m_NewControlsPanel.NewControlClick -= m_NewControlsPanel_NewControlClick;
                 if (m_NewControlsPanelDispatcher!=null)
                     m_NewControlsPanelDispatcher.StopDispatch();
@@ -604,7 +604,7 @@ namespace Solvelin.Ace.UI {
             IxnelixMesh mesh = IxnelixMesh.GetMesh(this);
             if(mesh == null)
                 return;
-            Control c = mesh.GetChildAtPoint(e.Location);
+            Control c = mesh.GetChildAtPoint(mesh.PointToClient(PointToScreen(e.Location)));
             if(c is IxnelixFrameWin) {
                 mesh.Mode = IxnelixMesh.MeshMode.Normal;
                 mesh.RefreshCursor();
@@ -1480,7 +1480,7 @@ namespace Solvelin.Ace.UI {
             if (article.LoadArticleFromFile(fileName, null, false)) {
                 // An article loaded into a new article object is installed only when the panel is
                 // empty.
-                if (panel.Status == PanelStatus.Empty) {
+                if (panel != null && panel.Status == PanelStatus.Empty) {
                     panel.Control = article;
                     IxnelixMesh mesh = IxnelixMesh.GetMesh(panel);
                     if (mesh != null) {
@@ -1534,7 +1534,7 @@ namespace Solvelin.Ace.UI {
                 Logger.WriteError("Failed to create control from template {0}", aceObjectTemplate.Name);
                 return null;
             }
-            if (userCaption != "") {
+            if (!String.IsNullOrEmpty(userCaption)) {
                 retval.UserCaption = userCaption;
             }
             retval.TemplateFile = aceObjectTemplate.TemplateFileName;
