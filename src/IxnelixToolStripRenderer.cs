@@ -153,8 +153,9 @@ namespace Solvelin.Ace.UI
 				b = m_SelectedBrush;
 			}
 
-			e.Graphics.FillRectangle(b,
-				e.ImageRectangle);
+			if (b != null)
+				e.Graphics.FillRectangle(b,
+					e.ImageRectangle);
 
 			Boolean checked1 = false;
 			ToolStripMenuItem m = e.Item as ToolStripMenuItem;
