@@ -151,8 +151,9 @@ namespace Solvelin.Ace.UI
         /// </summary>
         private string GetProcessMemory()
         {
-            Process process = Process.GetCurrentProcess();
-            long privateMemorySize = process.PrivateMemorySize64; 
+            long privateMemorySize;
+            using (Process process = Process.GetCurrentProcess())
+                privateMemorySize = process.PrivateMemorySize64; 
             if (Math.Abs(privateMemorySize - m_PrevMemUsage) > 10.0*1024*1024) // result here is in bytes
             {
                 Logger.WriteVerbose("Mem Usage: {0:0,0}", privateMemorySize);
@@ -277,15 +278,16 @@ namespace Solvelin.Ace.UI
 			BackColor = style.BackColor;
 			DrawStyle styleTopFrame = app.GetDrawStyle("TrayFrameTop");
 			DrawStyle styleBottomFrame = app.GetDrawStyle("TrayFrameBottom");
-			using (Pen penTop = new Pen(new SolidBrush(styleTopFrame.BackColor)))
+			using (Pen penTop = new Pen(styleTopFrame.BackColor))
 			{
-				using (Pen penBottom = new Pen(new SolidBrush(styleBottomFrame.BackColor)))
+				using (Pen penBottom = new Pen(styleBottomFrame.BackColor))
 				{
 					// Fills the background, then draws the top and left edges in the TrayFrameTop
 					// colour and the right and bottom edges, one pixel inside, in the
 					// TrayFrameBottom colour, giving a bevelled frame.
 					Graphics g = e.Graphics;
-					g.FillRectangle(new SolidBrush(BackColor), ClientRectangle);
+					using (SolidBrush backBrush = new SolidBrush(BackColor))
+						g.FillRectangle(backBrush, ClientRectangle);
 					g.DrawLine(penTop, 0, 0, this.Width, 0);
 					g.DrawLine(penTop, 0, 0, 0, this.Height);
 					g.DrawLine(penBottom, this.Width - 1, 1, this.Width - 1, this.Height - 1);
