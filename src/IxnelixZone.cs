@@ -294,18 +294,19 @@ namespace Solvelin.Ace.UI
 		{
 			string path = Path.Combine(AceFile.Instance.AceAppData, "Image");
 
-			OpenFileDialog fileBrowser = new OpenFileDialog
+			using (OpenFileDialog fileBrowser = new OpenFileDialog
 			{
 				InitialDirectory = path
-			};
+			})
+			{
+				fileBrowser.Title = "בחר תמונה";
+				fileBrowser.Filter = "תמונות|*.BMP;*.JPG;*.GIF;*.png;*.jpeg;*.tiff|All files (*.*)|*.*";
 
-			fileBrowser.Title = "בחר תמונה";
-			fileBrowser.Filter = "תמונות|*.BMP;*.JPG;*.GIF;*.png;*.jpeg;*.tiff|All files (*.*)|*.*";
+				DialogResult brdr = fileBrowser.ShowDialog();
+				if (brdr != DialogResult.OK) return null;
 
-			DialogResult brdr = fileBrowser.ShowDialog();
-			if (brdr != DialogResult.OK) return null;
-
-			return ImageLoader.Load(fileBrowser.FileName, true);
+				return ImageLoader.Load(fileBrowser.FileName, true);
+			}
 		}
 
 		public void ShowMenu(System.Windows.Forms.Control c, System.Drawing.Point at)
@@ -411,6 +412,7 @@ namespace Solvelin.Ace.UI
 				if (zonesCount <= 1)
 				{
 					AceMessageBox.Show("אישור", "לא ניתן למחוק אזור אחרון");
+					if (state) ob.Show();
 					return;
 				}
 
