@@ -108,8 +108,7 @@ namespace Solvelin.Ace.UI
 					return;
 				IxnelixZone oldZone = this.m_SelectedZone;
 				// note: this causes a call to InternalSetZone
-				if (value != null)
-					this.InternalSetZone(value);
+				this.InternalSetZone(value);
 				this.m_SelectedZone = value;
 				if (oldZone != null)
 				{
