@@ -50,7 +50,7 @@ namespace Solvelin.Ace.UI
 
         #region Border
 
-        public virtual BorderStyle BorderStyle { get { return m_BorderStyle ; } set { if (m_BorderStyle == value) return; m_BorderStyle = value; UpdateParent(this, false); } }
+        public virtual BorderStyle BorderStyle { get { return m_BorderStyle ; } set { if (m_BorderStyle == value) return; m_BorderStyle = value; SetTextBounds(true); UpdateParent(this, false); } }
         BorderStyle m_BorderStyle;
         
         public Color BorderColor { get { return m_BorderColor; } set { if (m_BorderColor == value) return; m_BorderColor = value; UpdateParent(this, false); } }
