@@ -312,11 +312,15 @@ namespace Solvelin.Ace.UI
 			// Drawing environment is the client area
 			Rectangle clipRect = this.Bounds;
 			Graphics g = e.Graphics;
+			Region oldClip = g.Clip;
 			g.SetClip(clipRect);
 
 			CommandDraw.DrawButtonCommand(g, m_ColorDetails.Style, LayoutDirection.Horizontal, clipRect, state, this.Enabled, m_TextEdge, this.Font, this.ForeColor, m_ColorDetails.BaseColor,
 				this.Text, m_Image, m_ImageAttr, m_ColorDetails.TrackBaseColor1, m_ColorDetails.TrackBaseColor2, m_ColorDetails.TrackLightColor1, m_ColorDetails.TrackLightColor2, m_ColorDetails.TrackLightLightColor1, m_ColorDetails.TrackLightLightColor2, m_ColorDetails.TrackDarkColor,
 				ButtonStyle.PushButton, false, false, false, m_HAlign, m_VAlign);
+
+			g.Clip = oldClip;
+			oldClip.Dispose();
 		}
 
 		private void OnTextChanged(object sender, System.EventArgs e)
