@@ -213,8 +213,8 @@ namespace Solvelin.Ace.UI
 				if (m_Parent == value)
 					return;
 
-				OnParentChanged();
 				m_Parent = value;
+				OnParentChanged();
 			}
 		}
 		
@@ -243,6 +243,7 @@ namespace Solvelin.Ace.UI
 			m_LTControls.ItemAdded -= HandleControlsChange;
 			m_LTControls.ItemRemoved -= HandleControlsChange;
 			m_LTControls.AfterClear -= HandleControlsChange;
+			base.Dispose();
 		}
 		#endregion
 	}
