@@ -38,6 +38,7 @@ namespace Solvelin.Ace.UI
 			m_LTControls.ItemRemoved -= HandleControlsChange;
 			m_LTControls.AfterClear -= HandleControlsChange;
 			this.DoubleClick -= HandleDoubleClick;
+			base.Dispose();
 		}
 		
 		void ILTControl.OnPaint(PaintEventArgs e)
