@@ -92,7 +92,7 @@ namespace Solvelin.Ace.UI
           control.GotFocus -= new EventHandler(control_GotFocus);
         m_languages.Remove(control);
       }
-      else
+      else if (value != null)
         control.GotFocus += new EventHandler(control_GotFocus);
       if (value == null)
         return;
