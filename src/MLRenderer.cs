@@ -156,10 +156,23 @@ namespace Solvelin.Ace.UI
 			m_FontFace = m_DefaultFace;
 			m_FontSize = m_DefaultSize;
 			m_FontStyle = DefaultFontStyle;
+			if (m_DefaultFont != null)
+				m_DefaultFont.Dispose();
 			m_DefaultFont = new Font(DefaultFontFace, DefaultFontSize, DefaultFontStyle);
 			// Goes through the FontFace and FontSize getters, which fall back to the defaults when
 			// the face is null or the size is zero.
-			m_Font = new Font(FontFace, FontSize, FontStyle);
+			ReplaceFont(new Font(FontFace, FontSize, FontStyle));
+		}
+
+		/// <summary>
+		/// Replace the current font and release the previous one
+		/// </summary>
+		private void ReplaceFont(Font font)
+		{
+			Font old = m_Font;
+			m_Font = font;
+			if (old != null)
+				old.Dispose();
 		}
 
 		/// <summary>
@@ -245,7 +258,7 @@ namespace Solvelin.Ace.UI
 				m_FontStyle = value;
 
 				// Each change replaces m_Font, the font Render draws the next run with.
-				m_Font = new Font(FontFace, FontSize, m_FontStyle);
+				ReplaceFont(new Font(FontFace, FontSize, m_FontStyle));
 			}
 		}
 
@@ -271,7 +284,7 @@ namespace Solvelin.Ace.UI
 
 				m_FontSize = value;
 
-				m_Font = new Font(FontFace, m_FontSize, FontStyle);
+				ReplaceFont(new Font(FontFace, m_FontSize, FontStyle));
 			}
 		} 
 
@@ -310,7 +323,7 @@ namespace Solvelin.Ace.UI
 
 				m_FontFace = value;
 
-				m_Font = new Font(m_FontFace, FontSize, FontStyle);
+				ReplaceFont(new Font(m_FontFace, FontSize, FontStyle));
 			}
 		}
 
@@ -475,12 +488,16 @@ namespace Solvelin.Ace.UI
                         // A comma colour split by spaces is joined back together. "font color=255,
                         // 128, 0" gives the pieces "color=255,", "128," and "0", which rejoin as
                         // "255,128,0", and the loop skips the two pieces it used.
-                        if (color.Contains(",") && i + 2 < subattrs.Length)
+                        while (color.EndsWith(",") && i + 1 < subattrs.Length)
                         {
-                            color = color + subattrs[i + 1] + subattrs[i + 2];
-                            i += 2;
+                            color = color + subattrs[i + 1];
+                            i += 1;
                         }
-                        m_TextColor = (Color)ColorConv.ConvertFromString(color);
+                        try
+                        {
+                            m_TextColor = (Color)ColorConv.ConvertFromString(color);
+                        }
+                        catch (Exception) { }
                     }
                     else if (key == "face")
                         FontFace = parts[1];
@@ -723,7 +740,8 @@ namespace Solvelin.Ace.UI
 				SizeF size = Size.Empty;
 				if (before != "")
 				{
-                    g.DrawString(before, m_Font, new SolidBrush(m_TextColor), pt, sf);
+                    using (SolidBrush brush = new SolidBrush(m_TextColor))
+                        g.DrawString(before, m_Font, brush, pt, sf);
                     // Trailing spaces count in the width, so a run ending in a space still moves
                     // the pen past it.
                     sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
@@ -742,7 +760,7 @@ namespace Solvelin.Ace.UI
                     {
                         // Built from the pen position before this run and the run's size; the size
                         // is empty when there was no text before the tag.
-                        RectangleF hit_rect = new RectangleF(new PointF(pt.X, 0), size);
+                        RectangleF hit_rect = new RectangleF(new PointF(pt.X, y - size.Height / 2), size);
                         ProcessSpecial(attr, before, hit_rect);
                     }
 					ProcessAttribute(attr, sf);
