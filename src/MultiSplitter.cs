@@ -305,7 +305,7 @@ namespace Solvelin.Ace.UI {
 			}
 
 			set {
-				minWidthHeight = Math.Min(20, value);
+				minWidthHeight = Math.Max(20, value);
 			}
 
 		}
@@ -344,6 +344,7 @@ namespace Solvelin.Ace.UI {
 		}
 
 		protected override void OnSizeChanged(EventArgs e) {
+			base.OnSizeChanged(e);
 			if (this.IsDisposed || this.Disposing)
 				return;
 
