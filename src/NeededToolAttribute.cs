@@ -86,7 +86,11 @@ namespace Solvelin.Ace.UI {
             IxnelixControlDescriptionCollection coll;
             if (m_ProgramaticNeededTools.TryGetValue(aceObject.GetType(), out coll)) {
                 if (coll != null) {
-                    lst.AddRange(coll);
+                    foreach (IxnelixControlDescription d in coll) {
+                        if (!lst.Contains(d)) {
+                            lst.Add(d);
+                        }
+                    }
                 }
             }
             return lst.ToArray();
