@@ -169,7 +169,10 @@ namespace Solvelin.Ace.UI
 
             image = image ?? ImageLoader.DefaultImage;
 
+            Image oldImage = button.Image;
             button.Image = new Bitmap(image);
+            if (oldImage != null)
+                oldImage.Dispose();
             button.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
             button.Text = text;
 
