@@ -53,7 +53,17 @@ namespace Solvelin.Ace.UI
 
         public void LoadItems()
         {
+            List<Control> oldControls = new List<Control>();
+            foreach (Control control in Controls)
+                oldControls.Add(control);
             Controls.Clear();
+            foreach (Control control in oldControls)
+            {
+                NewControlTool oldTool = control as NewControlTool;
+                if (oldTool != null)
+                    oldTool.Click -= new EventHandler(HandleToolClick);
+                control.Dispose();
+            }
             XmlDocument doc = new XmlDocument();
             if (!AceFile.Instance.TryReadUserXmlFile(null, doc, "IxnelixPanelMenu.ace"))
                 return;
