@@ -199,7 +199,13 @@ namespace Solvelin.Ace.UI
         private void HandleMouseWheel(object sender, MouseEventArgs e)
         {
             if (m_Stopped) return;
-            m_OnMouseWheel.Invoke(m_Destination, new object[] { MouseLocation.Translate(m_Source, m_Destination, e) });
+            MouseEventArgs args = MouseLocation.Translate(m_Source, m_Destination, e);
+            m_OnMouseWheel.Invoke(m_Destination, new object[] { args });
+
+            HandledMouseEventArgs srcHandled = e as HandledMouseEventArgs;
+            HandledMouseEventArgs dstHandled = args as HandledMouseEventArgs;
+            if (srcHandled != null && dstHandled != null)
+                srcHandled.Handled = dstHandled.Handled;
         }
 
         private void HandleMouseHover(object sender, EventArgs e)
@@ -284,7 +290,7 @@ namespace Solvelin.Ace.UI
         public static DragEventArgs Translate(Control source, Control destination, DragEventArgs e)
         {
             Point pt = new Point(e.X, e.Y);
-            Point dstPoint = Translate(source, destination, pt);
+            Point dstPoint = pt;
 
             return new DragEventArgs
                 (
