@@ -73,6 +73,9 @@ namespace Solvelin.Ace.UI
             BitBlt(destDC, 0, 0, b.Width, b.Height, sourceDC, 0, 0, 0x00CC0020);
             ReleaseDC(c.Handle, sourceDC);
             g.ReleaseHdc(destDC);
+            g.Dispose();
+            if (m_BgImage != null)
+                m_BgImage.Dispose();
             m_BgImage = b;
         }
         private void DrawTransparentImage(Graphics g, Rectangle rc, Image image,
