@@ -122,6 +122,8 @@ namespace Solvelin.Ace.UI
 
             // Wraps to the first image once past the end: with six images, ticks show indices 0 to
             // 5 and the seventh tick shows 0 again, giving one full cycle every 1.2 seconds.
+            if (m_ImageList.Count == 0)
+                return;
             if (m_ImgIdx >= m_ImageList.Count)
                 m_ImgIdx = 0;
             m_Picture.Image = m_ImageList[m_ImgIdx];
