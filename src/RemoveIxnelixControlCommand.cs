@@ -49,7 +49,7 @@ namespace Solvelin.Ace.UI
             if (controlView == null) return;
 
 
-            this.m_Source.InternalAddControlView(controlView,-1);
+            this.m_Source.InternalAddControlView(controlView,this.m_SourceIndex);
         }
     }
 }
