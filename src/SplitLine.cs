@@ -77,6 +77,17 @@ namespace Solvelin.Ace.UI
     Draw(e);
   }
   
+  protected override void Dispose(bool disposing)
+  {
+    if(disposing && m_Timer != null)
+    {
+      m_Timer.Stop();
+      m_Timer.Tick -= new EventHandler(Timer_Tick);
+      m_Timer.Dispose();
+    }
+    base.Dispose(disposing);
+  }
+  
   
   
 }
