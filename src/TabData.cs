@@ -111,13 +111,18 @@ namespace Solvelin.Ace.UI
 
 
         /// <summary>
-        /// The stored index is not shifted. For example, with three tabs and index 1 selected,
+        /// The stored index is not shifted, except that it moves back to the last item when it would
+        /// point past the end. For example, with three tabs and index 1 selected,
         /// removing item 0 keeps index 1, which now names the former third tab. Listeners are still
         /// told about the change.
         /// </summary>
         protected override void RemoveItem(int index)
         {
             base.RemoveItem(index);
+            if (m_SelectedIndex >= this.Count)
+            {
+                m_SelectedIndex = this.Count - 1;
+            }
             OnSelectedIndexChanged();
         }
 
