@@ -54,11 +54,11 @@ namespace Solvelin.Ace.UI
 				base.RightToLeft = value;
 				if (value == RightToLeft.Yes)
 				{
-					this.LineAlignment = StringAlignment.Far;
+					this.TextAlignment = StringAlignment.Far;
 				}
 				else
 				{
-					this.LineAlignment = StringAlignment.Near;
+					this.TextAlignment = StringAlignment.Near;
 				}
 			}
 		}
@@ -229,11 +229,8 @@ namespace Solvelin.Ace.UI
 				{
 					m_Icon = value;
 
-					if (value != null)
-					{
-						PositionButtons();
-						this.Invalidate(new Rectangle(0, 0, this.Icon.Width + PadLeft, Height));
-					}
+					mm_LTControlsUpdRect = PositionButtons();
+					this.Invalidate();
 				}
 			}
 		}
@@ -431,6 +428,8 @@ namespace Solvelin.Ace.UI
 
 		protected override void OnSystemColorsChanged(EventArgs e)
 		{
+			m_GradientInactiveColor = GetGradientInactiveColor();
+			m_GradientActiveColor = GetGradientActiveColor();
 			foreach (LTControl v in LTControls)
 			{
 				LTExButton button = v as LTExButton;
@@ -638,7 +637,7 @@ namespace Solvelin.Ace.UI
 
 		public override void OnChildVisibleChanged(LTControl c, bool visible)
 		{
-			PositionButtons();
+			mm_LTControlsUpdRect = PositionButtons();
 			base.OnChildVisibleChanged(c, visible);
 		}
 
