@@ -51,8 +51,9 @@ namespace Solvelin.Ace.UI
 		{
 			if (m_DisplayMem)
 			{
-				System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
-				long privateMemory = p.PrivateMemorySize64;
+				long privateMemory;
+				using (System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess())
+					privateMemory = p.PrivateMemorySize64;
 				this.Control.Text = string.Format("{0:0,0}", privateMemory / 1024);
 				return;
 			}
