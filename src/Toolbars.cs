@@ -154,7 +154,7 @@ namespace Solvelin.Ace.UI
             if (mcp == null)
                 return;
 
-            System.Drawing.Rectangle rClient = mcp.RectangleToScreen(mcp.Bounds);
+            System.Drawing.Rectangle rClient = mcp.RectangleToScreen(mcp.ClientRectangle);
 
 			RECT restrictToRect = new RECT();
 			restrictToRect.left = rClient.Left;
@@ -168,8 +168,11 @@ namespace Solvelin.Ace.UI
 		{
 			// Free the mouse
 			RECT freeRect = new RECT();
-			freeRect.bottom = 10000;
-			freeRect.right = 10000;
+			System.Drawing.Rectangle rScreen = SystemInformation.VirtualScreen;
+			freeRect.left = rScreen.Left;
+			freeRect.top = rScreen.Top;
+			freeRect.bottom = rScreen.Bottom;
+			freeRect.right = rScreen.Right;
 			ClipCursor(ref freeRect);
 
 			if (Parent == null || m_Panel == null)
@@ -543,7 +546,9 @@ namespace Solvelin.Ace.UI
             foreach (DrawnPanel dp in m_DrawnPanelCollection)
             {
                 DrawnPanelToolStripItem drawnPanelToolStripItem = new DrawnPanelToolStripItem(this, dp);
+                drawnPanelToolStripItem.TextDirection = GetTextDirection(this.Edge);
                 drawnPanelToolStripItem.CheckedChanged += item_CheckedChanged;
+                drawnPanelToolStripItem.MouseDown += HandleItemMouseDown;
                 Items.Add(drawnPanelToolStripItem);
             }
 
