@@ -108,6 +108,9 @@ namespace Solvelin.Ace.UI
                 m_IxnelixControl.TabAdded -= new TabChangeEventHandler(m_IxnelixControl_TabAdded);
                 m_IxnelixControl.TabRemoved -= new TabChangeEventHandler(m_IxnelixControl_TabRemoved);
                 m_IxnelixControl.LockedChanged -= new EventHandler(m_IxnelixControl_LockedChanged);
+                if (m_IxnelixControl.TabsData != null)
+                    for (int i = 0; i < m_IxnelixControl.TabsData.Count; i++)
+                        m_IxnelixControl.TabsData[i].PropertyChanged -= TabData_PropertyChanged;
             }
 
             m_IxnelixControl = null;
@@ -316,7 +319,7 @@ namespace Solvelin.Ace.UI
             m_IxnelixControl.TabsData.Insert(idx, md);
 
             BuildTabControl();
-            SelectedTab = e.Tab;
+            SelectedTab = Tabs[idx];
             m_IxnelixControl.TabsData.SelectedIndex = idx;
             m_IxnelixControl.TabsData.SelectedTabData = m_IxnelixControl.TabsData[idx];
         }
