@@ -32,7 +32,6 @@ namespace Solvelin.Ace.UI
 		public JumpoutArticle(JumpoutPlaceHolderControl placeHolder, IIxnelixControl aceControl)
 		{
             this.m_Zone = IxnelixGui.Application.ZoneCollection.SelectedZone;
-            IxnelixGui.Application.ZoneCollection.SelectedZoneChanged += new ZoneEventHandler(ZoneCollection_SelectedZoneChanged);
 			this.m_PlaceHolderControl = placeHolder;
 			
 			if (aceControl == null)
@@ -41,6 +40,7 @@ namespace Solvelin.Ace.UI
 			IxnelixArticle article = IxnelixArticle.GetArticle(aceControl as Control);
 			if (article == null)
 				return;
+            IxnelixGui.Application.ZoneCollection.SelectedZoneChanged += new ZoneEventHandler(ZoneCollection_SelectedZoneChanged);
 
 			// init the controls properties
 			this.AutoScaleMode = AutoScaleMode.Font;

@@ -942,6 +942,10 @@ namespace Solvelin.Ace.UI.Tests
 					jumpOut();
 					IxnelixGui.CloseAllJumpouts();
 					cameBack();
+
+					// a control outside any article makes no jumpout, and a zone switch leaves that one be
+					new JumpoutArticle(new JumpoutPlaceHolderControl(), new DummyIxnelixControl());
+					ZoneTests.CloseZones(F, ZoneTests.OpenZone(F, 0));
 				}
 				finally
 				{
