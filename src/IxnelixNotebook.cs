@@ -2072,7 +2072,7 @@ namespace Solvelin.Ace.UI
             else
             {
                 tp.Close();
-                IxnelixSplitterPanel.OpenNewControlFromMenu(null, parm, null, template, true);
+                IxnelixSplitterPanel.OpenNewControlFromMenu(floating ? null : mesh.ActivePanel, parm, null, template, floating);
             }
         }
 

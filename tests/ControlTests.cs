@@ -363,8 +363,12 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.IsType<DummyIxnelixControl>(Ui.Controls(Ui.Article(frame.IxnelixSplitterPanel)).Single());
 					Assert.Single(Ui.Controls(article));
 
-					// from the notebook's menu the control opens floating
+					// from the notebook's menu the control opens in the page's active panel, or floating when asked
+					IxnelixSplitterPanel active = Ui.EmptyPanels(page)[0];
+					page.IxnelixMesh.ActivePanel = active;
 					Ui.Notebook(F).MenuClick("Main", "NewControl", Dummy);
+					Assert.IsType<DummyIxnelixControl>(Ui.Controls(Ui.Article(active)).Single());
+					Ui.Notebook(F).MenuClick("Main", "NewFloatingControl", Dummy);
 					Assert.Equal(2, page.IxnelixMesh.AceFrameWinCollection.Count);
 				}
 				finally
