@@ -1018,7 +1018,7 @@ namespace Solvelin.Ace.UI
                 m_TabControl.ImageList = IxnelixPage.ImageList;
                 m_TabControl.TabPadding = new Size(2, 3);
                 m_TabControl.InterTabSpacing = 3;
-                m_TabControl.TabOrientation = TabOrientation.BottomLeft;
+                m_TabControl.TabOrientation = m_TabOrientation;
                 m_TabControl.Dock = DockStyle.Fill;
                 m_TabControl.MouseDown += HandleTabControlMouseDown;
                 m_TabControl.MouseMove += HandleTabControlMouseMove;

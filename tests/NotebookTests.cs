@@ -444,6 +444,13 @@ namespace Solvelin.Ace.UI.Tests
 					Assert.Equal(2, clone.PageViewCollection.Count);
 					Assert.NotSame(book.PageViewCollection[0].IxnelixPage, clone.PageViewCollection[0].IxnelixPage);
 					Assert.Equal(Infragistics.Win.UltraWinTabs.TabOrientation.TopRight, clone.TabOrientation);
+
+					// an orientation loaded before the tab control is made is the one it gets
+					IxnelixNotebook made = new IxnelixNotebook();
+					made.TabOrientation = Infragistics.Win.UltraWinTabs.TabOrientation.TopRight;
+					made.InternalAddPage(null, -1);
+					Assert.Equal(Infragistics.Win.UltraWinTabs.TabOrientation.TopRight, Ui.Get<StdTabControl>(made, "m_TabControl").TabOrientation);
+					made.Dispose();
 				}
 				finally
 				{
