@@ -422,7 +422,7 @@ namespace Solvelin.Ace.UI
 				if (pn != null && pn.Status == DrawnPanelStatus.Open)
 				{
 					Rectangle r = new Rectangle(pn.Location, pn.Size);
-					Rectangle rectScreen = pn.RectangleToScreen(r);
+					Rectangle rectScreen = RectangleToScreen(r);
 					if (!rectScreen.Contains(ptScreen)) continue;
 					return pn.ContentPanel;
 				}

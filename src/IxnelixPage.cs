@@ -232,7 +232,7 @@ namespace Solvelin.Ace.UI
             {
                 if (d.Status == DrawnPanelStatus.Open)
                 {
-                    if (d.Bounds.Contains(d.PointToClient(mouseLoc)))
+                    if (d.ClientRectangle.Contains(d.PointToClient(mouseLoc)))
                         return;
                 }
             }
@@ -532,7 +532,7 @@ namespace Solvelin.Ace.UI
                         m_MainPanel.RightToolStripPanel.Join(m_DrawnPanelsToolStrip);
                         break;
                 }
-                IxnelixGui.Dirty = false;
+                IxnelixGui.Dirty = true;
             }
         }
 

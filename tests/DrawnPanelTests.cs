@@ -215,7 +215,9 @@ namespace Solvelin.Ace.UI.Tests
 				DrawnPanel panel = OpenTool(view, "Tests.TestToolControl");
 
 				// the page's property
+				F.App.Dirty = false;
 				page.DrawnPanelEdge = Edge.Top;
+				Assert.True(F.App.Dirty);
 				Assert.Equal(Edge.Top, strip.Edge);
 				Assert.Equal(Edge.Top, panel.Edge);
 				Assert.Equal(ToolStripTextDirection.Horizontal, Button(panel).TextDirection);
@@ -235,6 +237,13 @@ namespace Solvelin.Ace.UI.Tests
 				Assert.Equal(ToolStripTextDirection.Vertical90, Button(panel).TextDirection);
 				Button(panel).PerformClick();
 				Assert.Equal(DockStyle.Right, panel.Dock);
+
+				// a press inside the open panel, away from the mesh's origin, is on its content and keeps it open
+				Point inside = new Point(panel.Left + 5, panel.Top + 5);
+				Assert.Same(Ui.Get<IxnelixSplitterPanel>(panel, "m_ContentPanel"), page.IxnelixMesh.IxnelixSplitterPanelAtPoint(inside));
+				Cursor.Position = page.IxnelixMesh.PointToScreen(inside);
+				Ui.Call(page, "HandleMouseDown", panel, Mouse(new Point(5, 5)));
+				Assert.Equal(DrawnPanelStatus.Open, panel.Status);
 			}));
 		}
 
