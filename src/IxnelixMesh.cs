@@ -1429,7 +1429,7 @@ namespace Solvelin.Ace.UI
 
 		public IxnelixMesh Clone()
 		{
-			MultiSplitter ms = RootPanel.Clone();
+			MultiSplitter ms = RootPanel == null ? null : RootPanel.Clone();
 			IxnelixMesh mesh = new IxnelixMesh(ms);
 			
 			m_AceFrameWinCollection = AceFrameWinCollection;

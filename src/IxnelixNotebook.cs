@@ -447,6 +447,10 @@ namespace Solvelin.Ace.UI
                     {
                         m_AcePageViewCollection.SelectedPageView = this.m_AcePageViewCollection[m_AcePageViewCollection.Count - 1];
                     }
+                    else
+                    {
+                        m_AcePageViewCollection.SelectedPageView = null;
+                    }
                     break;
                 }
             }
@@ -2008,7 +2012,7 @@ namespace Solvelin.Ace.UI
                     }
                     break;
                 case "OpenTool":
-                    IxnelixPage apage = PageViewCollection.SelectedPageView.IxnelixPage;
+                    IxnelixPage apage = PageViewCollection.SelectedPageView == null ? null : PageViewCollection.SelectedPageView.IxnelixPage;
                     if (apage == null)
                     {
                         break;
@@ -2048,7 +2052,7 @@ namespace Solvelin.Ace.UI
 
         private void OpenArticleFromFile(string parm, bool template, bool floating)
         {
-            IxnelixPage page = PageViewCollection.SelectedPageView.IxnelixPage;
+            IxnelixPage page = PageViewCollection.SelectedPageView == null ? null : PageViewCollection.SelectedPageView.IxnelixPage;
             if (page == null)
             {
                 return;
@@ -2120,7 +2124,7 @@ namespace Solvelin.Ace.UI
 
             string filePath = ofd.FileName;
 
-            IxnelixPage apage = PageViewCollection.SelectedPageView.IxnelixPage;
+            IxnelixPage apage = PageViewCollection.SelectedPageView == null ? null : PageViewCollection.SelectedPageView.IxnelixPage;
             if (apage == null)
             {
                 return;
@@ -2163,7 +2167,7 @@ namespace Solvelin.Ace.UI
 
         void MenuClickMesh(string component, string cmd, string parm)
         {
-            IxnelixPage page = PageViewCollection.SelectedPageView.IxnelixPage;
+            IxnelixPage page = PageViewCollection.SelectedPageView == null ? null : PageViewCollection.SelectedPageView.IxnelixPage;
             if (page == null)
             {
                 return;

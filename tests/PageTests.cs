@@ -622,5 +622,38 @@ namespace Solvelin.Ace.UI.Tests
 			});
 			Assert.Empty(F.Errors);
 		}
+
+		[Fact]
+		public void PageOfFloatingWindowsClosesAndComesBackAndAnEmptyNotebookIgnoresPageCommands()
+		{
+			F.Run(() =>
+			{
+				IxnelixZone zone = ZoneTests.OpenZone(F, 1);
+				try
+				{
+					IxnelixNotebook notebook = zone.WindowViewCollection[0].IxnelixNotebook;
+					IxnelixPageView view = notebook.PageViewCollection[0];
+					DummyIxnelixControl control = new DummyIxnelixControl();
+					view.IxnelixMesh.RootPanel.IxnelixPanelCollection[0].AddControl(control);
+					view.IxnelixMesh.TransformSplitters();
+					notebook.ActiveControl = control;
+					view.MenuClick("Main", "Remove", null);
+					Assert.Empty(notebook.PageViewCollection);
+					Assert.Null(notebook.PageViewCollection.SelectedPageView);
+					notebook.MenuClick("AceButton", "mesh:SplitHorizontal", null);
+					notebook.MenuClick("AceButton", "OpenTool", "SysStatistic");
+					notebook.MenuClick("AceButton", "NewControl", typeof(DummyIxnelixControl).FullName);
+
+					F.App.AceCommandManager.Undo();
+					IxnelixFrameWin frame = notebook.PageViewCollection[0].IxnelixMesh.AceFrameWinCollection.Cast<IxnelixFrameWin>().Single();
+					Assert.IsType<DummyIxnelixControl>(Ui.Controls(Ui.Article(frame.IxnelixSplitterPanel)).Single());
+				}
+				finally
+				{
+					ZoneTests.CloseZones(F, zone);
+				}
+			});
+			Assert.Empty(F.Errors);
+		}
 	}
 }

@@ -188,9 +188,11 @@ namespace Infragistics.Win.UltraWinTabControl
 		{
 			m_Owner.ChangeTabs(delegate
 			{
-				// Mono's TabControl throws when its selected last page goes while the focus is in it: select another first.
+				// Mono's TabControl throws when its selected last page goes while the focus is in it: select another first, or none.
 				if (t == m_Owner.SelectedTab && m_Owner.TabCount > 1)
 					m_Owner.SelectedIndex = t.Index > 0 ? t.Index - 1 : 1;
+				else if (t == m_Owner.SelectedTab)
+					m_Owner.SelectedIndex = -1;
 				m_Owner.TabPages.Remove(t.TabPage);
 			});
 		}
